@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// Writes the persistent data path to the log at startup.
+/// </summary>
+public class ApplicationdataPass : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+	MonoBehaviour.print(GlobalDataKeeper.GetPersistentDataPath());
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+	
+}

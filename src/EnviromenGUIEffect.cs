@@ -1,0 +1,115 @@
+using UnityEngine;
+using System.Collections;
+
+public class EnviromenGUIEffect : EnvironmentObject {
+
+	public ParticleSystem ParticleEffect;
+	public Vector2 MinMaxRandom; 
+	public float maxAlpha = 0.6f;
+	public Vector2 MinMaxHeight = Vector2.zero;
+
+	private RectTransform Rect;
+	private float StartRectX;
+
+	private UnityEngine.UI.Image image;
+
+	void Start()
+	{
+		StartCoroutine(PlayEffect());
+		if(animOffset == AnimateOffset.GUI )
+		{
+			Rect = GetComponent<RectTransform>();
+			if(Rect)
+			{
+				StartRectX = Rect.localPosition.x;
+				StartCoroutine(PlayFlareEffect());
+				image = GetComponent<UnityEngine.UI.Image>();
+				if(image)
+				{
+					var emptyMat = image.material;
+					// Each image gets its own material copy so the tint alpha set in
+					// PlayFlareEffect does not change every other image sharing the original
+					// material.
+					var newMat = (Material)Instantiate(emptyMat);
+					image.material = newMat;
+				}
+
+			}
+
+		}
+	}
+
+	void OnEnable()
+	{
+		StartCoroutine(PlayFlareEffect());
+	}
+
+	void Update()
+	{
+	}
+
+	public override void PlaySingleAnimation ()
+	{
+		base.PlaySingleAnimation ();
+	}
+
+	/// <summary>
+	/// Restarts itself after each random wait, so the effect loops for the life of the object.
+	/// </summary>
+	IEnumerator PlayEffect()
+	{
+		if(ParticleEffect)
+		{
+			ParticleEffect.Play();
+		}
+		this.PlaySingleAnimation();
+		yield return new WaitForSeconds(Random.Range(MinMaxRandom.x , MinMaxRandom.y));
+		StartCoroutine(PlayEffect());
+		yield return null;
+	}
+
+	IEnumerator PlayFlareEffect()
+	{
+		if(Rect)
+		{
+			float CurrentRectX = Rect.localPosition.x;
+			// Slides the rect right until its x reaches the magnitude of the start x, so a
+			// negative start position travels from -X to +X.
+			while(CurrentRectX < Mathf.Abs(StartRectX))
+			{
+				CurrentRectX = Rect.localPosition.x;
+				// Fade factor from the distance to the start point, e.g. start -200 and current
+				// -50 gives 1 - 0.25 = 0.75.
+				float prm = 1 - Mathf.Abs(CurrentRectX / StartRectX); 
+				prm = Mathf.Clamp01(prm); 
+				Vector3 newRect = new Vector3(CurrentRectX + Time.deltaTime*OffsetSpeed , 0 , 0);
+				if(MinMaxHeight != Vector2.zero)
+				{
+					Vector2 newSize = Vector2.zero;
+					// Sine easing of the factor: 0.75 gives sin(0.375π), about 0.92 of
+					// MinMaxHeight.
+					newSize = Vector2.Lerp(newSize , MinMaxHeight , Mathf.Sin(Mathf.PI * prm * 0.5f));
+					Rect.sizeDelta = newSize;
+				}
+
+				Rect.localPosition = newRect;
+				if(image)
+				{
+					Color col = image.material.GetColor("_TintColor");
+					float alpha = col.a;
+					alpha = maxAlpha * prm;
+					col.a = alpha;
+					image.material.SetColor("_TintColor" , col);
+				}
+				yield return null;
+			}
+
+			// After a random pause the flare snaps back to its start and a fresh coroutine repeats
+			// the pass.
+			yield return new WaitForSeconds(Random.Range(MinMaxRandom.x , MinMaxRandom.y));
+			Rect.localPosition = new Vector3(StartRectX , 0 , 0);
+			StartCoroutine(PlayFlareEffect());
+			yield return null;
+		}
+	}
+}

@@ -1,0 +1,24 @@
+#region Usings
+using System;
+using UnityEngine;
+using Object = System.Object;
+#endregion
+
+/// <summary>
+/// Factory for producing KnightsUserProfile
+/// </summary>
+public class KnightsUserProfileFactory : IUserProfileFactory
+{
+	#region IUserProfileFactory implementation
+	
+	/// <summary>
+	/// Retrieving KnightsUserProfile reference
+	/// </summary>
+	//------------------------------------------------------
+	public UserProfile GetProfile()
+	{
+		UserProfile result = new KnightsUserProfile();
+		return  result;
+	}
+	#endregion
+}
