@@ -34,7 +34,7 @@ public static class Program
         }
     }
 
-    /// <summary>Runs one console command and then one frame; false on quit.</summary>
+    /// <summary>Runs one console command (a call is followed by one frame); false on quit.</summary>
     public static bool Execute(string line)
     {
         string[] words = Split(line);
@@ -48,19 +48,19 @@ public static class Program
             case "add":
                 Type type = Wiring.FindType(words[1]) ?? throw new ArgumentException("No type " + words[1]);
                 Wiring.Add(type, words.Length > 2 ? FindObject(words[2]).transform : null);
-                break;
+                return true;
             case "call":
                 Call(words[1], words[2], words.Skip(3).ToArray());
                 break;
             case "set":
                 Set(words[1], words[2], string.Join(" ", words.Skip(3)));
-                break;
+                return true;
             case "key":
                 Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
-                break;
+                return true;
             case "mouse":
                 Input.SetMouse(words[1], float.Parse(words[2], CultureInfo.InvariantCulture), float.Parse(words[3], CultureInfo.InvariantCulture));
-                break;
+                return true;
             case "show":
                 if (words.Length > 1) Show(FindObject(words[1]), "");
                 else foreach (GameObject root in Engine.SceneRoots) Show(root, "");
@@ -118,7 +118,7 @@ public static class Program
             if (type != null && type.Assembly == typeof(Program).Assembly) return new object[] { null };
             throw;
         }
-        return type != null && go.GetComponent(type) != null ? new object[] { go.GetComponent(type) } : go.components();
+        return type != null && go.GetComponent(type) != null ? new object[] { go.GetComponent(type) }.Concat(go.components()) : go.components();
     }
 
     private static IEnumerable<object> components(this GameObject go)
@@ -161,6 +161,11 @@ public static class Program
         if (text == "null") return null;
         if (typeof(Delegate).IsAssignableFrom(type)) return Callback(type, text);
         if (type.IsEnum) return Enum.Parse(type, text, true);
+        if (type == typeof(Vector3) || type == typeof(Vector2))
+        {
+            float[] f = text.Trim('(', ')').Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+            return type == typeof(Vector2) ? (object)new Vector2(f[0], f[1]) : new Vector3(f[0], f[1], f[2]);
+        }
         if (type == typeof(GameObject)) return FindObject(text);
         if (typeof(Component).IsAssignableFrom(type)) return FindObject(text).GetComponent(type);
         return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
@@ -210,9 +215,15 @@ public static class Program
             if (c is Toggle tg) part += " isOn=" + tg.isOn;
             if (c is Slider sl) part += " value=" + sl.value.ToString("0.###", CultureInfo.InvariantCulture);
             if (c is Selectable s) part += s.interactable ? "" : " not interactable";
+            if (c is Scrollbar sb) part += " value=" + sb.value.ToString("0.###", CultureInfo.InvariantCulture);
             if (c is Graphic g && g.color != Color.white) part += " " + g.color;
+            if (c is Renderer r && r.material.GetColor("_TintColor") != Color.white) part += " tint " + r.material.GetColor("_TintColor");
+            if (c is Animation an && an.playing != null) part += " playing " + an.playing;
+            if (c is Animator am && am.triggers.Count > 0) part += " triggers " + string.Join(",", am.triggers.Distinct());
             parts.Add(part);
         }
+        if (go.transform.localPosition != Vector3.zero) parts.Add("at " + go.transform.localPosition);
+        if (go.transform.localRotation != Quaternion.identity) parts.Add("rotation " + go.transform.localRotation);
         Engine.Print(indent + (go.activeSelf ? "" : "[inactive] ") + go.name + (parts.Count > 0 ? ": " + string.Join(", ", parts) : ""));
         foreach (Transform child in go.transform) Show(child.gameObject, indent + "  ");
     }
