@@ -154,11 +154,12 @@ public class AbilityButtonsController : MonoBehaviour
 
     /// <summary>
     /// Swiping onto a button only counts once a press has started a sequence. buttonIndex is cast
-    /// straight to AbilityButton, so the values wired in the inspector must match the enum.
+    /// straight to AbilityButton, so the values wired in the inspector must match the enum; Block
+    /// has no animator and never joins a sequence.
     /// </summary>
     public void OnButtonPointerEnter(int buttonIndex)
     {
-        if (m_buttonSequenceStarted)
+        if (m_buttonSequenceStarted && m_buttonsAnimators.ContainsKey((AbilityButton)buttonIndex))
         {
             AbilityButton button = (AbilityButton)buttonIndex;
             m_buttonsAnimators[button].SetTrigger("Pressed");

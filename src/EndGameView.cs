@@ -160,8 +160,8 @@ public class EndGameView : MonoBehaviour
             {
                 m_survivalModeLoosePanel.SetInfo
                     (
-                        currentScore: SingletonGameObject<ScoreController>.Instance.SurvivalModeLastScore,
-                        bestScore: SingletonGameObject<ScoreController>.Instance.SurvivalModeHighScore
+                        score: SingletonGameObject<ScoreController>.Instance.SurvivalModeLastScore,
+                        record: SingletonGameObject<ScoreController>.Instance.SurvivalModeHighScore
                     );
             }
         }

@@ -428,8 +428,8 @@ public class ParseManager : IWManager<ParseManager>, IDataStorageManager
     }
 
     /// <summary>
-    /// This returns the first match only. When nothing matches, the callback gets an empty
-    /// dictionary, not null.
+    /// This returns the first match only. When nothing matches, the callback gets null and an
+    /// error.
     /// </summary>
     private IEnumerator GetObjectWithFilterCoroutine(string tableName, IDictionary<string, object> filter, IList<string> relations,
                                                       Action<IDictionary<string, object>, string> onComplete)
@@ -461,6 +461,10 @@ public class ParseManager : IWManager<ParseManager>, IDataStorageManager
             if (queryTask.Exception != null)
             {
                 onComplete(null, GetExceptionInfo(queryTask.Exception));
+            }
+            else if (queryTask.Result == null)
+            {
+                onComplete(null, "Object not found.");
             }
             else
             {

@@ -8,7 +8,7 @@ using UnityEngine;
 /// State that tries to rejoin the battle room with the given id, first reconnecting to the network
 /// and lobby when needed.
 /// </summary>
-public class ReconnectionState : INetworkSessionState
+public class ReconnectionState : INetworkSessionState, IBattleProcessState
 {
     private NetworkSession networkSession;
     private MonoBehaviour coroutineHandler;
@@ -28,6 +28,8 @@ public class ReconnectionState : INetworkSessionState
     public Action<INetworkSessionState> OnSessionUpdate { get; set; }
 
     public float RemainingReconnectionTime { get; private set; }
+
+    public bool IsReconnection => m_isReconnecting;
 
     public int SessionType => 8;
 

@@ -202,14 +202,17 @@ public class UserSessionManager : IWManager<UserSessionManager>, IUserSessionMan
             yield return null;
         }
 
-        // If the file is missing, the coroutine exits without clearing the trigger flag or the
-        // callbacks, so later saves only queue callbacks and no upload starts again.
+        // If the file is missing, the coroutine exits clearing the trigger flag and the callbacks,
+        // so a later save starts a new upload.
         var profileDBPath = GlobalDataKeeper.GetPersistentDataPath() + "/" + SQLSaver.DBPath_player;
 
         // Has database been saved to disk yet?
         if (!File.Exists(profileDBPath))
         {
             Debug.LogError("DBProfile file has not been found");
+            m_savingUserProgressOnCompleteCallbacks.Clear();
+            m_savingUserProgressOnFailedCallbacks.Clear();
+            m_savingUserProgressTriggered = false;
             yield break;
         }
 

@@ -40,7 +40,9 @@ namespace UnityEngine
         /// <summary>Destroys every object and returns time, input and output to their start.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in Roots.ToList()) DestroyNow(go);
+            // Objects made while others are destroyed (a singleton reached from OnDestroy) go too.
+            for (int pass = 0; pass < 3 && Roots.Count > 0; pass++)
+                foreach (GameObject go in Roots.ToList()) DestroyNow(go);
             Roots.Clear();
             awoken.Clear();
             started.Clear();

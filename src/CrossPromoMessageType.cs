@@ -1,0 +1,7 @@
+/// <summary>
+/// Which cross promotion a UICrossPromoMessage shows.
+/// </summary>
+public enum CrossPromoMessageType
+{
+    Default
+}

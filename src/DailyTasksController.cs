@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+using UnityEngine;
+
+/// <summary>
+/// The day's tasks, drawn at random from the "dailyTasks" section of the game data and kept in
+/// persistent data with their progress; a new day draws new ones.
+/// </summary>
+public class DailyTasksController : SingletonGameObject<DailyTasksController>
+{
+    private const string StateKey = "dailyTasks_state";
+
+    private class DailyTasksData
+    {
+        public int TasksPerDay { get; set; }
+        public int AdditionalTasksPerDay { get; set; }
+        public List<DailyTask> Tasks { get; set; }
+    }
+
+    private class DailyTasksState
+    {
+        public DateTime Date { get; set; }
+        public int AdditionalTasksCount { get; set; }
+        public List<DailyTask> Tasks { get; set; }
+    }
+
+    private DailyTasksData m_data;
+    private DailyTasksState m_state;
+
+    public void GetCurrentDailyTasksList(Action<List<DailyTask>> onSuccess, Action<string> onFail)
+    {
+        try
+        {
+            UpdateTodayTasks();
+        }
+        catch (Exception e)
+        {
+            onFail.SafeInvoke(e.Message);
+            return;
+        }
+
+        onSuccess.SafeInvoke(m_state.Tasks.Where(t => !t.RewardTaken).ToList());
+    }
+
+    public bool IsGeneratingAdditionalTaskAllowed()
+    {
+        UpdateTodayTasks();
+        return m_state.AdditionalTasksCount < m_data.AdditionalTasksPerDay && GetUnusedTasks().Count > 0;
+    }
+
+    public void GenerateAdditionalDailyTasks(int count, Action<List<DailyTask>> onSuccess, Action<string> onFail)
+    {
+        if (!IsGeneratingAdditionalTaskAllowed())
+        {
+            onFail.SafeInvoke("No more additional daily tasks today");
+            return;
+        }
+
+        m_state.AdditionalTasksCount++;
+        AddRandomTasks(count);
+        SaveState();
+
+        GetCurrentDailyTasksList(onSuccess, onFail);
+    }
+
+    /// <summary>
+    /// Reports progress towards today's task with this id, if it has one.
+    /// </summary>
+    public void AddTaskProgress(int taskId, int amount)
+    {
+        UpdateTodayTasks();
+        var task = m_state.Tasks.FirstOrDefault(t => t.TaskId == taskId && !t.RewardTaken);
+        if (task == null)
+            return;
+
+        task.Progress = Math.Min(task.Progress + amount, task.Target);
+        SaveState();
+    }
+
+    public void FinishTask(DailyTask task)
+    {
+        UpdateTodayTasks();
+        var todayTask = m_state.Tasks.FirstOrDefault(t => t.TaskId == task.TaskId);
+        if (todayTask == null || todayTask.RewardTaken || !todayTask.IsCompleted())
+        {
+            Debug.LogError("Daily task " + task.TaskId + " cannot be finished");
+            return;
+        }
+
+        foreach (var reward in todayTask.Rewards)
+        {
+            switch (reward.Key)
+            {
+                case RewardType.Silver:
+                    GlobalDataKeeper.runtime.selectedProfile.silverCount += reward.Value;
+                    break;
+                case RewardType.Gold:
+                    GlobalDataKeeper.runtime.selectedProfile.goldCount += reward.Value;
+                    break;
+                case RewardType.Medals:
+                    GlobalDataKeeper.runtime.selectedProfile.medalsCount += reward.Value;
+                    break;
+            }
+        }
+
+        todayTask.RewardTaken = true;
+        SaveState();
+
+        GlobalDataKeeper.runtime.SaveSelectedInventory();
+        if (GlobalDataKeeper.runtime.selectedProfile.IsRegistered)
+        {
+            IWService<UserSessionService, IUserSessionManager>.Instance.Manager.SaveUserProgress(null,
+                error => Debug.LogError("Failed to save user progress in cloud. Reason: " + error));
+        }
+
+        if (UIProfileStatsController.runtime != null)
+        {
+            UIProfileStatsController.runtime.UpdateStats();
+        }
+    }
+
+    /// <summary>
+    /// Loads the definitions and the kept state once; on a new day draws the day's tasks afresh.
+    /// </summary>
+    private void UpdateTodayTasks()
+    {
+        if (m_data == null)
+        {
+            m_data = GameData.Load<DailyTasksData>("dailyTasks");
+            if (m_data == null)
+                throw new InvalidDataException("The game data has no daily tasks");
+        }
+
+        if (m_state == null)
+        {
+            string savedState;
+            if (SingletonGameObject<PersistentDataManager>.Instance.TryGetValue(StateKey, out savedState) && !string.IsNullOrEmpty(savedState))
+                m_state = JsonSerializer.Deserialize<DailyTasksState>(savedState);
+        }
+
+        if (m_state == null || m_state.Date != DateTime.Now.Date)
+        {
+            m_state = new DailyTasksState { Date = DateTime.Now.Date, Tasks = new List<DailyTask>() };
+            AddRandomTasks(m_data.TasksPerDay);
+            SaveState();
+        }
+    }
+
+    private List<DailyTask> GetUnusedTasks()
+    {
+        return m_data.Tasks.Where(d => m_state.Tasks.All(t => t.TaskId != d.TaskId)).ToList();
+    }
+
+    private void AddRandomTasks(int count)
+    {
+        var unusedTasks = GetUnusedTasks();
+        for (int i = 0; i < count && unusedTasks.Count > 0; i++)
+        {
+            var definition = unusedTasks[UnityEngine.Random.Range(0, unusedTasks.Count)];
+            unusedTasks.Remove(definition);
+            m_state.Tasks.Add(new DailyTask
+            {
+                TaskId = definition.TaskId,
+                Target = definition.Target,
+                Rewards = new Dictionary<RewardType, int>(definition.Rewards)
+            });
+        }
+    }
+
+    private void SaveState()
+    {
+        SingletonGameObject<PersistentDataManager>.Instance.SetValue(StateKey, JsonSerializer.Serialize(m_state));
+    }
+}

@@ -1,0 +1,28 @@
+/// <summary>
+/// The network session's hold on the fight: the player's unit, known by the player's network client id.
+/// </summary>
+public class GamePlayerAdapter
+{
+    private readonly NetworkSession networkSession;
+
+    public GamePlayerAdapter(NetworkSession networkSession)
+    {
+        this.networkSession = networkSession;
+    }
+
+    public int PlayerUnitId => networkSession.NetworkManager.ClientId;
+
+    public void SetHealthForUnit(int unitId, int health)
+    {
+        // Only the player's unit is held on this side.
+        if (unitId != PlayerUnitId) { return; }
+
+        FightController.instance.PlayerUnit.Health = health;
+        FightController.instance.OnUpdateHealthEvent.SafeInvoke(FightController.instance.PlayerUnit);
+    }
+
+    public void StopSession()
+    {
+        FightController.instance.StopSession();
+    }
+}

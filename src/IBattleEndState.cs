@@ -1,0 +1,7 @@
+/// <summary>
+/// The session state of a finished battle.
+/// </summary>
+public interface IBattleEndState : INetworkSessionState
+{
+    bool IsWinner { get; }
+}

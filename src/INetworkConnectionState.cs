@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the session state that brings the network connection up.
+/// </summary>
+public interface INetworkConnectionState
+{
+}

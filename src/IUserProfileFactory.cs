@@ -1,0 +1,7 @@
+/// <summary>
+/// Makes the game's kind of UserProfile.
+/// </summary>
+public interface IUserProfileFactory
+{
+    UserProfile GetProfile();
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The data a window's controller shares with its view.
+/// </summary>
+public class IWWindowModel
+{
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// The session types that the PvP view switches on. They share the int space of
+/// INetworkSessionState.SessionType with SessionType and the states' own numbers
+/// (ReadyForMatchmakingState 1, NetworkConnectionState 7, ReconnectionState 8).
+/// </summary>
+public static class NetworkSessionType
+{
+    public const int IDLE = 1;
+    public const int MATIMG = 2;
+    public const int BETTLE_READY = 3;
+    // NetworkConnectionState's number: the view shows the connection buttons for it.
+    public const int BATTLE_FOUND = 7;
+}
