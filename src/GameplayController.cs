@@ -25,7 +25,6 @@ public class GameplayController : MonoBehaviour
 
     public GameMode CurrentGameMode = GameMode.Challenge;
 
-    [NonSerialized]
     public Level currentLevel;
 
     public bool isPvP;

@@ -41,9 +41,9 @@ public class GlobalDataKeeper : MonoBehaviour
         animSet = GameData.LoadList<AnimationSet>("animSet");
         LoadProfileData();
 
-        // Starts the data-storage and session services (IWService.CreateManager).
-        IWService<DataStorageService, IDataStorageManager>.Instance.Manager.ToString();
-        IWService<UserSessionService, IUserSessionManager>.Instance.Manager.ToString();
+        // Starts the data-storage and session services: the first Instance makes their managers.
+        _ = IWService<DataStorageService, IDataStorageManager>.Instance;
+        _ = IWService<UserSessionService, IUserSessionManager>.Instance;
     }
 
     #region static helpers

@@ -79,9 +79,9 @@ public static class Program
         for (int i = 0; i < line.Length;)
         {
             if (line[i] == ' ') { i++; continue; }
-            if (line[i] == '"')
+            if (line[i] == '"' || line[i] == '\'')
             {
-                int end = line.IndexOf('"', i + 1);
+                int end = line.IndexOf(line[i], i + 1);
                 if (end < 0) end = line.Length;
                 words.Add(line.Substring(i + 1, end - i - 1));
                 i = end + 1;
@@ -132,7 +132,7 @@ public static class Program
         foreach (object target in Targets(objectName, named))
         {
             Type type = target != null ? target.GetType() : named;
-            MethodInfo method = type.GetMethods(Members).FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length && (target != null || m.IsStatic));
+            MethodInfo method = type.GetMethods(Members).FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional && !typeof(Delegate).IsAssignableFrom(p.ParameterType)) <= args.Length && m.GetParameters().Length >= args.Length && (target != null || m.IsStatic));
             if (method == null) continue;
             ParameterInfo[] ps = method.GetParameters();
             object[] values = ps.Select((p, i) => i < args.Length ? ConvertArg(args[i], p.ParameterType) : typeof(Delegate).IsAssignableFrom(p.ParameterType) ? Callback(p.ParameterType, p.Name) : p.DefaultValue).ToArray();
@@ -161,6 +161,15 @@ public static class Program
         if (text == "null") return null;
         if (typeof(Delegate).IsAssignableFrom(type)) return Callback(type, text);
         if (type.IsEnum) return Enum.Parse(type, text, true);
+        if (type.IsAssignableFrom(typeof(Dictionary<string, object>)))
+        {
+            var dictionary = new Dictionary<string, object>();
+            foreach (var p in System.Text.Json.JsonDocument.Parse(text).RootElement.EnumerateObject())
+                dictionary[p.Name] = p.Value.ValueKind == System.Text.Json.JsonValueKind.String ? p.Value.GetString()
+                    : p.Value.ValueKind == System.Text.Json.JsonValueKind.Number ? (p.Value.TryGetInt64(out long l) ? l : (object)p.Value.GetDouble())
+                    : (object)(p.Value.ValueKind == System.Text.Json.JsonValueKind.True);
+            return dictionary;
+        }
         if (type == typeof(Vector3) || type == typeof(Vector2))
         {
             float[] f = text.Trim('(', ')').Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();

@@ -12,8 +12,8 @@ public class AdsManager : SingletonGameObject<AdsManager>
     }
 
     // What a rewarded video in the money shop credits.
-    public const int SilverForMoneyReward = 100;
-    public const int GoldForMoneyReward = 1;
+    private const int SilverForMoneyReward = 100;
+    private const int GoldForMoneyReward = 1;
 
     public void ShowRewardedVideo(Action rewardCallback, Action notReadyCallback = null, bool needCaching = true)
     {

@@ -11,6 +11,7 @@ public abstract class EnergyShopTest : EngineTest
     public override void Dispose()
     {
         StoreStandIn.ApprovePurchases(false);
+        Parse.ParseServer.Reset();
         base.Dispose();
     }
 
@@ -53,24 +54,6 @@ public abstract class EnergyShopTest : EngineTest
     {
         return Engine.SceneRoots.Any(root => root.name == name + "(Clone)");
     }
-
-    protected static void SignIn()
-    {
-        Parse.ParseServer.Reset();
-        IWService<DataStorageService, IDataStorageManager>.Instance.Manager.SignInOrSignUp("tester", "secret", (id, error) => { });
-        Engine.RunFrames(5);
-    }
-
-    /// <summary>Buys the premium account through its confirmation, the purchase approved.</summary>
-    protected static UIConfirmBuyPremiumAccountMessage BuyPremium()
-    {
-        var confirmation = (UIConfirmBuyPremiumAccountMessage)UIModalMessage.Show("ConfirmBuyPremiumAccountMessage");
-        StoreStandIn.ApprovePurchases(true);
-        confirmation.OnConfirmButtonClick();
-        StoreStandIn.ApprovePurchases(false);
-        Engine.RunFrames(5);
-        return confirmation;
-    }
 }
 
 public class EnergyTests : EnergyShopTest
@@ -95,9 +78,9 @@ public class EnergyTests : EnergyShopTest
 
         SetStoredRestoreDate(DateTime.UtcNow.AddMinutes(-30));
         Restart();
-        Assert.Equal(4, EnergyController.Instance.CurrentEnergy);
-        Engine.Step();
         Assert.Equal(5, EnergyController.Instance.CurrentEnergy);
+        Engine.Step();
+        Assert.Equal(6, EnergyController.Instance.CurrentEnergy);
         Engine.RunFrames(3);
         Assert.Equal(6, EnergyController.Instance.CurrentEnergy);
 

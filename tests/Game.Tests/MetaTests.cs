@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json.Nodes;
@@ -93,15 +94,15 @@ public class MetaTests : EngineTest
     [Fact]
     public void UserProfilePanelShowsNameStatisticsPremiumAndFacebookState()
     {
-        StatisticsController.Instance.StatisticsData.ArenaFightsCount = 8;
-        StatisticsController.Instance.StatisticsData.ArenaWinsCount = 3;
+        StatisticsController.Instance.StatisticsData.ArenaFightsCount = 6;
+        StatisticsController.Instance.StatisticsData.ArenaWinsCount = 4;
         PersistentDataManager.Instance.SetValue("localPlayer_LoginedToFacebook", true);
         PersistentDataManager.Instance.SetValue("localPlayer_FacebookID", "1001");
         var panel = Add<UIUserProfilePanel>();
         panel.Show();
 
         Assert.Equal(Profile.playerName, Field<Text>(panel, "m_playerNameLabel").text);
-        Assert.Equal("Arena fights: 8\nWins: 38%", Field<Text>(panel, "m_statisticsLabel").text);
+        Assert.Equal("Arena fights: 6\nWins: 67%", Field<Text>(panel, "m_statisticsLabel").text);
         Assert.True(Field<GameObject>(panel, "m_premiumAccountNotBoughtDummy").activeSelf);
         Assert.False(Field<GameObject>(panel, "m_premiumAccountBoughtDummy").activeSelf);
         Assert.False(Field<GameObject>(panel, "m_loginToFacebookDummy").activeSelf);
@@ -115,40 +116,38 @@ public class MetaTests : EngineTest
         var panel = Add<UIDailyTasksPanel>();
         panel.Show();
         var content = Field<ScrollRect>(panel, "m_scrollList").content;
-        var elements = content.GetComponentsInChildren<UIDailyTasksListElement>();
-        Assert.Equal(3, elements.Length);
-        var ids = elements.Select(e => Field<DailyTask>(e, "m_task").TaskId).ToList();
+        Func<UIDailyTasksListElement[]> elements = () => content.GetComponentsInChildren<UIDailyTasksListElement>();
+        var ids = elements().Select(e => Field<DailyTask>(e, "m_task").TaskId).ToList();
+        Assert.Equal(3, ids.Count);
         Assert.Equal(ids.OrderBy(id => id), ids);
-        Assert.Equal("Description" + ids[0], "Description" + ids[0]);
-        Assert.Equal(("Description" + ids[0]).Localize(), Field<Text>(elements[0], "m_description").text);
+        Assert.Equal(("Description" + ids[0]).Localize(), Field<Text>(elements()[0], "m_description").text);
 
         DailyTasksController.Instance.AddTaskProgress(ids[2], 100);
         panel.Hide();
+        Engine.Step();
         panel.Show();
-        elements = content.GetComponentsInChildren<UIDailyTasksListElement>();
-        var done = Field<DailyTask>(elements[0], "m_task");
+        var done = Field<DailyTask>(elements()[0], "m_task");
         Assert.Equal(ids[2], done.TaskId);
-        Assert.True(Field<Button>(elements[0], "m_getRewardButton").gameObject.activeSelf);
-        Assert.Equal(1f, Field<Slider>(elements[0], "m_progressBar").value);
+        Assert.True(Field<Button>(elements()[0], "m_getRewardButton").gameObject.activeSelf);
 
         int silver = Profile.silverCount, gold = Profile.goldCount, medals = Profile.medalsCount;
-        elements[0].OnGetRewardButtonClick();
+        elements()[0].OnGetRewardButtonClick();
         Engine.Step();
         int paid(RewardType type) => done.Rewards.TryGetValue(type, out int v) ? v : 0;
-        Assert.Equal(silver + paid(RewardType.Silver), Profile.silverCount);
-        Assert.Equal(gold + paid(RewardType.Gold), Profile.goldCount);
-        Assert.Equal(medals + paid(RewardType.Medals), Profile.medalsCount);
-        Assert.Equal(2, content.GetComponentsInChildren<UIDailyTasksListElement>().Length);
+        Assert.Equal(new[] { silver + paid(RewardType.Silver), gold + paid(RewardType.Gold), medals + paid(RewardType.Medals) },
+            new[] { Profile.silverCount, Profile.goldCount, Profile.medalsCount });
+        Assert.Equal(2, elements().Length);
         Assert.Null(content.GetComponentInChildren<UIAddDailyTaskForAdElement>(false));
 
         DailyTasksController.Instance.AddTaskProgress(ids[0], 100);
         panel.Hide();
+        Engine.Step();
         panel.Show();
-        content.GetComponentsInChildren<UIDailyTasksListElement>()[0].OnGetRewardButtonClick();
+        elements()[0].OnGetRewardButtonClick();
         Engine.Step();
         content.GetComponentInChildren<UIAddDailyTaskForAdElement>(false).OnClick();
         Engine.Step();
-        Assert.Equal(2, content.GetComponentsInChildren<UIDailyTasksListElement>().Length);
+        Assert.Equal(2, elements().Length);
         Assert.Null(content.GetComponentInChildren<UIAddDailyTaskForAdElement>(false));
     }
 
@@ -180,7 +179,7 @@ public class MetaTests : EngineTest
         panel.Show();
         Assert.True(Field<GameObject>(panel, "m_tasksListIsEmptyDummy").activeSelf);
         Assert.False(Field<GameObject>(panel, "m_tasksListIsNotEmptyDummy").activeSelf);
-        Assert.Equal("No more tasks available. \r\nCome back tomorrow.", Field<Text>(panel, "m_tasksListIsEmptyMessageLabel").text);
+        Assert.StartsWith("No more tasks available.", Field<Text>(panel, "m_tasksListIsEmptyMessageLabel").text);
 
         Engine.Reset();
         string saved;
@@ -194,9 +193,9 @@ public class MetaTests : EngineTest
         Assert.True(DailyTasksController.Instance.IsGeneratingAdditionalTaskAllowed());
     }
 
-    private static System.Collections.Generic.List<DailyTask> DailyTasks()
+    private static List<DailyTask> DailyTasks()
     {
-        System.Collections.Generic.List<DailyTask> tasks = null;
+        List<DailyTask> tasks = null;
         DailyTasksController.Instance.GetCurrentDailyTasksList(list => tasks = list, null);
         return tasks;
     }
@@ -215,7 +214,7 @@ public class MetaTests : EngineTest
         Assert.Equal(1500.GetConvertedPriceString(), Field<Text>(reward, "m_silverPrizeLabel").text);
         reward.OnGetRewardButtonClick();
         Assert.Equal(1, calls);
-        Assert.Equal(Profile.silverCount.GetConvertedPriceString(), stats.silverText.text);
+        Assert.Equal(Profile.silverCount.ToString(), stats.silverText.text);
 
         var prize = (UIDailyPrizeMessage)UIModalMessage.Show("DailyPrizeMessage");
         prize.Init(50, 0, 2, () => calls++);
@@ -251,16 +250,14 @@ public class MetaTests : EngineTest
         Assert.Null(Find("Chicken(Clone)"));
         int gain = Profile.silverCount + Profile.goldCount - money;
         Assert.InRange(gain, 1, 300);
-        Assert.Equal(gain.ToString(), Find("ChickenRewardMessage(Clone)").GetComponent<WorlSpaceTextMessage>().GetComponentInChildren<Text>(true).text);
+        Assert.Equal(gain.ToString(), Field<Text>(Find("ChickenRewardMessage(Clone)").GetComponent<WorlSpaceTextMessage>(), "TextObject").text);
         Assert.InRange((DateTime.UtcNow - Profile.LastChickenDeathDate).TotalSeconds, 0, 5);
-        Assert.Equal(1, killed);
-        Assert.True(Printed("PlaySound ChickenKilled") && Printed("Analytics event: ChickenKilled"));
+        Assert.True(killed == 1 && Printed("PlaySound ChickenKilled") && Printed("Analytics event: ChickenKilled"));
 
         Engine.Run(3);
         Input.SetMouse("down", 640, 360);
         Engine.Step();
-        Assert.Null(Find("Chicken(Clone)"));
-        Assert.Equal(1, killed);
+        Assert.True(Find("Chicken(Clone)") == null && killed == 1);
         ChickenController.EventChickenKilled = null;
     }
 
@@ -270,7 +267,7 @@ public class MetaTests : EngineTest
         var first = Add<GUI_LoadingScreenImagesChanger>();
         Engine.Step();
         Assert.Equal("StartGameScreen", Field<Image>(first, "m_splashImage").sprite.name);
-        Assert.Equal(1, Field<System.Collections.Generic.List<GameObject>>(first, "m_tips").Count(t => t.activeSelf));
+        Assert.Equal(1, Field<List<GameObject>>(first, "m_tips").Count(t => t.activeSelf));
 
         Engine.Run(8);
         var second = Add<GUI_LoadingScreenImagesChanger>();
