@@ -137,7 +137,7 @@ public class DailyTasksController : SingletonGameObject<DailyTasksController>
         if (m_state == null)
         {
             string savedState;
-            if (SingletonGameObject<PersistentDataManager>.Instance.TryGetValue(StateKey, out savedState) && !string.IsNullOrEmpty(savedState))
+            if (SingletonGameObject<PersistentDataManager>.Instance.TryGetValue(StateKey, out savedState))
                 m_state = JsonSerializer.Deserialize<DailyTasksState>(savedState);
         }
 

@@ -89,17 +89,17 @@ public class RewardsTests : EngineTest
         Assert.Equal(Color.white, Child<Text>("m_silverCount").color);
         Assert.Equal(Color.gray, Child<Text>("m_silverWithPremiumCount").color);
 
+        IWService<DataStorageService, IDataStorageManager>.Instance.Manager.SignInOrSignUp("tester", "secret", (id, error) => { });
+        Engine.RunFrames(5);
         Screen.OnBuyPremiumButtonClick();
-        ((UIConfirmBuyPremiumAccountMessage)UnityEngine.Object.FindObjectOfType<UIConfirmBuyPremiumAccountMessage>()).OnConfirmButtonClick();
+        var confirmation = UnityEngine.Object.FindObjectOfType<UIConfirmBuyPremiumAccountMessage>();
+        confirmation.OnConfirmButtonClick();
         Engine.RunFrames(5);
         Assert.True(MessageShown("InAppPurchaseFailed"));
         Assert.Equal(2500, Profile.silverCount);
 
-        IWService<DataStorageService, IDataStorageManager>.Instance.Manager.SignInOrSignUp("tester", "secret", (id, error) => { });
-        Engine.RunFrames(5);
-        Screen.OnBuyPremiumButtonClick();
         StoreStandIn.ApprovePurchases(true);
-        UnityEngine.Object.FindObjectsOfType<UIConfirmBuyPremiumAccountMessage>().Last().OnConfirmButtonClick();
+        confirmation.OnConfirmButtonClick();
         StoreStandIn.ApprovePurchases(false);
         Engine.Run(3.1f);
         Assert.Equal(new[] { 3100, 73, 6 }, new[] { Profile.silverCount, Profile.goldCount, Profile.medalsCount });
@@ -186,7 +186,7 @@ public class RewardsTests : EngineTest
         }
         Assert.False(Printed("Ad: interstitial played"));
 
-        Screen.OnContinueEvent();
+        // A fourth-win screen may offer the extra reward (half of the time), which holds the ad back.
         Fight(false);
         Screen.OnRetryEvent();
         Assert.Single(Engine.Output, line => line.Contains("Ad: interstitial played"));
