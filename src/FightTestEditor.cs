@@ -36,6 +36,8 @@ public class FightTestEditor : MonoBehaviour
     {
         GameplayController gameplay = GameplayController.runtime;
         gameplay.currentLevel = GameData.LoadList<Level>("levels")[levelIndex];
+        bool passed;
+        gameplay.isCurrentLevelPassed = SingletonGameObject<PersistentDataManager>.Instance.TryGetValue("levelPassed_" + gameplay.currentLevel.id, out passed) && passed;
         gameplay.isFighting = false;
         gameplay.isWin = false;
 

@@ -91,7 +91,10 @@ public class GameplayController : MonoBehaviour
             StatisticsController.Instance.LogArenaFight(win);
 
         if (win && !isPvP && !IsSurvivalMode)
+        {
             CreditLevelPrizes();
+            SingletonGameObject<PersistentDataManager>.Instance.SetValue("levelPassed_" + currentLevel.id, true);
+        }
 
         if (IsSurvivalMode)
             OnSurvivalModeFightFinished(win);

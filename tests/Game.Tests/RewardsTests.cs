@@ -158,9 +158,11 @@ public class RewardsTests : EngineTest
     [Fact]
     public void RepeatWinGivesSecondPrizesWithoutExtraButtonAndRetryNeedsEnergy()
     {
-        gameplay.isCurrentLevelPassed = true;
         Fight(true);
-        Assert.Equal(1500, Profile.silverCount);
+        int silver = Profile.silverCount;
+        Fight(true);
+        Assert.True(gameplay.isCurrentLevelPassed);
+        Assert.Equal(silver + 1000, Profile.silverCount);
         Assert.False(Child<Button>("m_increaseProfitButton").gameObject.activeSelf);
         Assert.False(Child<Transform>("m_medalsDummy").gameObject.activeSelf);
 
