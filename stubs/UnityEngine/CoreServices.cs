@@ -85,11 +85,6 @@ namespace UnityEngine
             Engine.Print(message == null ? "Null" : message.ToString());
         }
 
-        public static void LogWarning(object message)
-        {
-            Engine.Print("Warning: " + message);
-        }
-
         public static void LogError(object message)
         {
             Engine.Print("Error: " + message);
@@ -112,14 +107,11 @@ namespace UnityEngine
         {
             string path = url.StartsWith("file://") ? url.Substring("file://".Length) : url;
             bytes = File.Exists(path) ? File.ReadAllBytes(path) : new byte[0];
-            error = File.Exists(path) ? null : "Couldn't open file " + path;
         }
 
         public bool isDone { get { return true; } }
 
         public byte[] bytes { get; private set; }
-
-        public string error { get; private set; }
     }
 }
 
@@ -127,24 +119,11 @@ namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single, Additive }
 
-    public struct Scene
-    {
-        public int buildIndex;
-    }
-
     public static class SceneManager
     {
-        private static int active;
-
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode)
         {
-            active = sceneBuildIndex;
             Engine.Print("LoadScene " + sceneBuildIndex + " (" + mode + ")");
-        }
-
-        public static Scene GetActiveScene()
-        {
-            return new Scene { buildIndex = active };
         }
     }
 }
