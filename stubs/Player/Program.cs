@@ -131,7 +131,7 @@ public static class Program
         Type named = Wiring.FindType(objectName);
         foreach (object target in Targets(objectName, named))
         {
-            Type type = target != null ? target.GetType() : named;
+            Type type = named != null && (target == null || named.IsInstanceOfType(target)) ? named : target.GetType();
             MethodInfo method = type.GetMethods(Members).FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional && !typeof(Delegate).IsAssignableFrom(p.ParameterType)) <= args.Length && m.GetParameters().Length >= args.Length && (target != null || m.IsStatic));
             if (method == null) continue;
             ParameterInfo[] ps = method.GetParameters();
