@@ -10,6 +10,5 @@ public class AnimationSet
 
 public enum AnimType
 {
-    Idle = 0,
     Attack1 = 1
 }

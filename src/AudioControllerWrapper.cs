@@ -23,6 +23,6 @@ public class AudioControllerWrapper : MonoBehaviour
         if (!GlobalDataKeeper.runtime.curConfig.isSoundVolume)
             return;
 
-        Debug.Log("PlaySound " + soundName + (loop ? " (loop)" : ""));
+        Debug.Log("PlaySound " + soundName);
     }
 }

@@ -10,8 +10,6 @@ public class CameraController : MonoBehaviour
 
     public List<Transform> points;
 
-    public int currentPointNum;
-
     private void Awake()
     {
         runtime = this;
@@ -19,7 +17,6 @@ public class CameraController : MonoBehaviour
 
     public void SetPointByNum(int pointNumber)
     {
-        currentPointNum = pointNumber;
         transform.position = points[pointNumber - 1].position;
         Debug.Log("Camera at point " + pointNumber);
     }

@@ -6,7 +6,6 @@ using UnityEngine;
 /// One of the day's tasks: its definition from the game data (id, target, rewards) and the player's
 /// progress towards it.
 /// </summary>
-[Serializable]
 public class DailyTask
 {
     public int TaskId { get; set; }

@@ -66,20 +66,6 @@ public class DailyTasksController : SingletonGameObject<DailyTasksController>
         GetCurrentDailyTasksList(onSuccess, onFail);
     }
 
-    /// <summary>
-    /// Reports progress towards today's task with this id, if it has one.
-    /// </summary>
-    public void AddTaskProgress(int taskId, int amount)
-    {
-        UpdateTodayTasks();
-        var task = m_state.Tasks.FirstOrDefault(t => t.TaskId == taskId && !t.RewardTaken);
-        if (task == null)
-            return;
-
-        task.Progress = Math.Min(task.Progress + amount, task.Target);
-        SaveState();
-    }
-
     public void FinishTask(DailyTask task)
     {
         UpdateTodayTasks();

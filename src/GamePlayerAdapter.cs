@@ -14,9 +14,6 @@ public class GamePlayerAdapter
 
     public void SetHealthForUnit(int unitId, int health)
     {
-        // Only the player's unit is held on this side.
-        if (unitId != PlayerUnitId) { return; }
-
         FightController.instance.PlayerUnit.Health = health;
         FightController.instance.OnUpdateHealthEvent.SafeInvoke(FightController.instance.PlayerUnit);
     }

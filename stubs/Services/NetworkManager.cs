@@ -108,7 +108,8 @@ public class NetworkManager : MonoBehaviour
     {
         if (IsConnected && Offline)
         {
-            // The connection is lost; the place in the room is kept.
+            // The connection is lost with the requests still unanswered; the place in the room is kept.
+            m_answers.Clear();
             IsConnected = false;
             IsInLobby = false;
             m_roomId = null;

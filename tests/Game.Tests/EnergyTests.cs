@@ -11,6 +11,7 @@ public abstract class EnergyShopTest : EngineTest
     public override void Dispose()
     {
         StoreStandIn.ApprovePurchases(false);
+        Environment.SetEnvironmentVariable("GAME_OFFLINE", null);
         Parse.ParseServer.Reset();
         base.Dispose();
     }
@@ -182,26 +183,19 @@ public class EnergyTests : EnergyShopTest
     }
 
     [Fact]
-    public void StatsBarMoneyLabelsNeedInternetAndAnInitialisedStore()
+    public void StatsBarMoneyLabelsNeedInternetAndInitialiseTheStoreFirst()
     {
-        Scene();
         Environment.SetEnvironmentVariable("GAME_OFFLINE", "1");
-        try
-        {
-            UIProfileStatsController.runtime.OnGoldLabelClick();
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("GAME_OFFLINE", null);
-        }
+        Scene();
+        UIProfileStatsController.runtime.OnGoldLabelClick();
         Assert.True(MessageShown("InternetConnectionRequired"));
-
-        ((IStoreListener)IAPManager.Instance).OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable);
         Assert.False(IAPManager.Instance.IsInitialized);
+
+        Environment.SetEnvironmentVariable("GAME_OFFLINE", null);
         UIProfileStatsController.runtime.OnGoldLabelClick();
         Engine.RunFrames(2);
         Assert.True(IAPManager.Instance.IsInitialized);
         Assert.True(Panel<UIMoneyShopPanel>().gameObject.activeSelf);
-        Assert.False(MessageShown("FailedToInitializeInApps"));
+        Assert.Empty(IWUIManager.Instance.GetComponentsInChildren<IWUIWindow>(true));
     }
 }

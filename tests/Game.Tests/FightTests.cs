@@ -158,19 +158,6 @@ public class FightTests : EngineTest
     }
 
     [Fact]
-    public void KillingTheEnemyWinsAndASurvivalWinShowsNoEndGamePanel()
-    {
-        gameplay.IsSurvivalMode = true;
-        StartFight(1);
-        gameplay.fighters.enemyFighter.health = 0;
-        Live<LifebarsView>().OnUpdateEnemyLifeBar();
-
-        Assert.True(gameplay.isWin && Printed("Fight won"));
-        Assert.DoesNotContain("Victory", Triggers("endGameView"));
-        Assert.Contains("DisableLifebars", Triggers("LifebarsView"));
-    }
-
-    [Fact]
     public void PauseOutsideChallengeKeepsTimeAndToggles()
     {
         gameplay.CurrentGameMode = GameplayController.GameMode.BotDuel;

@@ -122,12 +122,13 @@ public class MetaTests : EngineTest
         Assert.Equal(ids.OrderBy(id => id), ids);
         Assert.Equal(("Description" + ids[0]).Localize(), Field<Text>(elements()[0], "m_description").text);
 
-        DailyTasksController.Instance.AddTaskProgress(ids[2], 100);
+        // Progress comes from game code outside the first commit: it is made on today's task itself.
+        var done = Field<DailyTask>(elements()[2], "m_task");
+        done.Progress = done.Target;
         panel.Hide();
         Engine.Step();
         panel.Show();
-        var done = Field<DailyTask>(elements()[0], "m_task");
-        Assert.Equal(ids[2], done.TaskId);
+        Assert.Same(done, Field<DailyTask>(elements()[0], "m_task"));
         Assert.True(Field<Button>(elements()[0], "m_getRewardButton").gameObject.activeSelf);
 
         int silver = Profile.silverCount, gold = Profile.goldCount, medals = Profile.medalsCount;
@@ -139,10 +140,8 @@ public class MetaTests : EngineTest
         Assert.Equal(2, elements().Length);
         Assert.Null(content.GetComponentInChildren<UIAddDailyTaskForAdElement>(false));
 
-        DailyTasksController.Instance.AddTaskProgress(ids[0], 100);
-        panel.Hide();
-        Engine.Step();
-        panel.Show();
+        done = Field<DailyTask>(elements()[0], "m_task");
+        done.Progress = done.Target;
         elements()[0].OnGetRewardButtonClick();
         Engine.Step();
         content.GetComponentInChildren<UIAddDailyTaskForAdElement>(false).OnClick();
@@ -154,7 +153,7 @@ public class MetaTests : EngineTest
     [Fact]
     public void DailyTasksAreKeptBetweenRunsRenewedOnANewDayAndRunOut()
     {
-        DailyTasks().ForEach(t => DailyTasksController.Instance.AddTaskProgress(t.TaskId, 100));
+        DailyTasks().ForEach(t => t.Progress = t.Target);
         var claimed = DailyTasks()[0];
         DailyTasksController.Instance.FinishTask(claimed);
         int silver = Profile.silverCount;
@@ -174,7 +173,7 @@ public class MetaTests : EngineTest
         DailyTasksController.Instance.GenerateAdditionalDailyTasks(1, null, e => error = e);
         Assert.NotNull(error);
         Assert.False(DailyTasksController.Instance.IsGeneratingAdditionalTaskAllowed());
-        DailyTasks().ForEach(t => { DailyTasksController.Instance.AddTaskProgress(t.TaskId, 100); DailyTasksController.Instance.FinishTask(t); });
+        DailyTasks().ForEach(t => { t.Progress = t.Target; DailyTasksController.Instance.FinishTask(t); });
         var panel = Add<UIDailyTasksPanel>();
         panel.Show();
         Assert.True(Field<GameObject>(panel, "m_tasksListIsEmptyDummy").activeSelf);

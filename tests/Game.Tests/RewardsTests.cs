@@ -121,6 +121,7 @@ public class RewardsTests : EngineTest
         Engine.Run(1.1f);
         Assert.Equal("0", Label("m_currentScoreLabel"));
         EndFight(true);
+        Assert.DoesNotContain("Victory", Screen.GetComponentInChildren<Animator>(true).triggers);
         Engine.Run(0.6f);
         Assert.Equal("1", Label("m_currentScoreLabel"));
         Assert.True(Child<Transform>("m_newRecordDummy").gameObject.activeSelf);

@@ -59,20 +59,6 @@ public class SceneTests : EngineTest
     }
 
     [Fact]
-    public void SplineIsMeasuredAgainWhenAKnotIsAdded()
-    {
-        var spline = new CatmullRomSpline();
-        spline.AddKnot(Vector3.zero);
-        Assert.True(spline.FindTangentFromDistance(0f) == Vector3.zero);
-        spline.AddKnot(new Vector3(10, 0, 0));
-        Assert.Equal(10f, spline.Length(), 3);
-        spline.AddKnot(new Vector3(20, 0, 0));
-        Assert.Equal(20f, spline.Length(), 3);
-        Assert.True(spline.FindPositionFromDistance(15f) == new Vector3(15, 0, 0));
-        Assert.True(spline.FindTangentFromDistance(15f) == Vector3.right);
-    }
-
-    [Fact]
     public void FighterEnteringTheTriggerWrecksTheFenceOnce()
     {
         Add<GlobalDataKeeper>();

@@ -66,13 +66,13 @@ public class ShopTests : EnergyShopTest
     }
 
     [Fact]
-    public void StoreInitialisesOnWakeAndRestoreFailsWithoutIt()
+    public void OfflineTheStoreWaitsAndRestoringPurchasesFails()
     {
-        Assert.True(IAPManager.Instance.IsInitialized);
-        bool failed = false;
-        ((IStoreListener)IAPManager.Instance).OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
-        IAPManager.Instance.RestorePurchases(null, () => failed = true);
-        Assert.True(failed);
+        Environment.SetEnvironmentVariable("GAME_OFFLINE", "1");
+        Scene();
+        Add<UIOptionsController>().OnRestorePurchasesButtonClick();
+        Assert.False(IAPManager.Instance.IsInitialized);
+        Assert.True(MessageShown("RestoringPurchasesFailedMessage"));
     }
 
     [Fact]
