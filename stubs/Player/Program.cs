@@ -10,6 +10,9 @@ using UnityEngine.UI;
 
 public static class Program
 {
+    /// <summary>The host never grants a purchase: the game's own grant, reached only after the store's answer.</summary>
+    private static readonly string[] Refused = { "PremiumAccountController.PurchasePremiumAccount" };
+
     private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
 
     public static void Main()
@@ -132,7 +135,7 @@ public static class Program
         foreach (object target in Targets(objectName, named))
         {
             Type type = named != null && (target == null || named.IsInstanceOfType(target)) ? named : target.GetType();
-            MethodInfo method = type.GetMethods(Members).FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional && !typeof(Delegate).IsAssignableFrom(p.ParameterType)) <= args.Length && m.GetParameters().Length >= args.Length && (target != null || m.IsStatic));
+            MethodInfo method = type.GetMethods(Members).FirstOrDefault(m => m.Name == methodName && !(m.IsSpecialName && !m.IsPublic) && !Refused.Contains(m.DeclaringType.Name + "." + m.Name) && m.GetParameters().Count(p => !p.IsOptional && !typeof(Delegate).IsAssignableFrom(p.ParameterType)) <= args.Length && m.GetParameters().Length >= args.Length && (target != null || m.IsStatic));
             if (method == null) continue;
             ParameterInfo[] ps = method.GetParameters();
             object[] values = ps.Select((p, i) => i < args.Length ? ConvertArg(args[i], p.ParameterType) : typeof(Delegate).IsAssignableFrom(p.ParameterType) ? Callback(p.ParameterType, p.Name) : p.DefaultValue).ToArray();
@@ -147,11 +150,12 @@ public static class Program
     {
         foreach (object target in Targets(objectName, Wiring.FindType(objectName)))
         {
+            if (target == null) continue;
             Type type = target.GetType();
             FieldInfo field = type.GetField(memberName, Members);
-            if (field != null) { field.SetValue(target, ConvertArg(value, field.FieldType)); return; }
+            if (field != null && !field.IsStatic && (field.IsPublic || field.IsDefined(typeof(SerializeField)))) { field.SetValue(target, ConvertArg(value, field.FieldType)); return; }
             PropertyInfo property = type.GetProperty(memberName, Members);
-            if (property != null && property.CanWrite) { property.SetValue(target, ConvertArg(value, property.PropertyType)); return; }
+            if (property != null && property.GetSetMethod() != null) { property.SetValue(target, ConvertArg(value, property.PropertyType)); return; }
         }
         throw new ArgumentException("No field or property " + memberName + " on " + objectName);
     }
