@@ -165,6 +165,17 @@ public static class Program
         if (text == "null") return null;
         if (typeof(Delegate).IsAssignableFrom(type)) return Callback(type, text);
         if (type.IsEnum) return Enum.Parse(type, text, true);
+        if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+        {
+            Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+            object[] items = text.Length == 0 ? new object[0] : text.Split(',').Select(item => ConvertArg(item.Trim(), element)).ToArray();
+            var list = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+            foreach (object item in items) list.Add(item);
+            if (!type.IsArray) return list;
+            Array array = Array.CreateInstance(element, items.Length);
+            list.CopyTo(array, 0);
+            return array;
+        }
         if (type.IsAssignableFrom(typeof(Dictionary<string, object>)))
         {
             var dictionary = new Dictionary<string, object>();
