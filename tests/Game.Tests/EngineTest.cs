@@ -27,6 +27,17 @@ public abstract class EngineTest : IDisposable
         return Wiring.Add<T>();
     }
 
+    /// <summary>A field of the object or of one of its base classes, private ones too.</summary>
+    protected static T Field<T>(object target, string name)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+            if (f != null) return (T)f.GetValue(target);
+        }
+        throw new ArgumentException(name);
+    }
+
     protected static bool Printed(string text)
     {
         return Engine.Output.Exists(line => line.Contains(text));

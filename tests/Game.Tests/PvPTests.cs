@@ -19,11 +19,6 @@ public class PvPTests : EngineTest
         public string GetDescription() => "test state";
     }
 
-    private static T Field<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-    }
-
     private static int Count(string text)
     {
         return Engine.Output.Count(line => line.Contains(text));

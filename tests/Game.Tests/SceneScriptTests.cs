@@ -6,11 +6,6 @@ using Xunit;
 
 public class SceneScriptTests : EngineTest
 {
-    private static T Field<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
-    }
-
     [Fact]
     public void CursorOscillationFollowsTheSineFromTheFirstFrame()
     {

@@ -6,11 +6,6 @@ using Xunit;
 
 public class SceneTests : EngineTest
 {
-    private static T Field<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
-    }
-
     private static void Mouse(string action, float x, float y)
     {
         Input.SetMouse(action, x, y);
