@@ -73,7 +73,8 @@ namespace UnityEngine
             Input.BeginFrame();
             FrameCount++;
             Physics.Step();
-            foreach (MonoBehaviour b in LiveBehaviours())
+            List<MonoBehaviour> behaviours = LiveBehaviours();
+            foreach (MonoBehaviour b in behaviours)
             {
                 if (!started.Contains(b) && awoken.Contains(b) && b.isActiveAndEnabled)
                 {
@@ -81,10 +82,10 @@ namespace UnityEngine
                     Send(b, "Start");
                 }
             }
-            foreach (MonoBehaviour b in LiveBehaviours()) if (started.Contains(b) && b.isActiveAndEnabled) Send(b, "Update");
+            foreach (MonoBehaviour b in behaviours) if (started.Contains(b) && b.isActiveAndEnabled) Send(b, "Update");
             foreach (Coroutine c in running.ToList()) if (c.waitsFrame && !c.IsWaitingForEndOfFrame) c.Tick(false);
             guiLabels.Clear();
-            foreach (MonoBehaviour b in LiveBehaviours()) if (started.Contains(b) && b.isActiveAndEnabled) Send(b, "OnGUI");
+            foreach (MonoBehaviour b in behaviours) if (started.Contains(b) && b.isActiveAndEnabled) Send(b, "OnGUI");
             foreach (Coroutine c in running.ToList()) if (c.IsWaitingForEndOfFrame) c.Tick(true);
             foreach (Coroutine c in running) c.waitsFrame = true;
             ProcessDestroyQueue();
@@ -127,7 +128,7 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException);
                 return;
             }
-            if (result is IEnumerator routine && c is MonoBehaviour mb) StartCoroutine(mb, routine, null);
+            if (result is IEnumerator routine && c is MonoBehaviour mb) StartCoroutine(mb, routine);
         }
 
         internal static void Awaken(Component c)
@@ -227,9 +228,9 @@ namespace UnityEngine
             started.Remove(c);
         }
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine(owner, routine, methodName);
+            var c = new Coroutine(owner, routine);
             if (!owner.gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
@@ -247,16 +248,14 @@ namespace UnityEngine
     {
         private readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal readonly MonoBehaviour owner;
-        internal readonly string methodName;
         internal bool done;
         internal bool waitsFrame;
         private object waitingFor;
         private float resumeAt;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             this.owner = owner;
-            this.methodName = methodName;
             stack.Push(routine);
         }
 

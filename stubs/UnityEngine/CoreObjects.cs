@@ -143,7 +143,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
-            return Engine.StartCoroutine(this, routine, null);
+            return Engine.StartCoroutine(this, routine);
         }
 
         public void StopCoroutine(Coroutine routine)
@@ -151,10 +151,9 @@ namespace UnityEngine
             if (routine != null) routine.Stop();
         }
 
+        /// <summary>Stops the coroutines started by that method's name; none is started by name here.</summary>
         public void StopCoroutine(string methodName)
         {
-            foreach (Coroutine c in coroutines.ToList())
-                if (c.methodName == methodName) c.Stop();
         }
 
         public void StopAllCoroutines()
