@@ -154,20 +154,18 @@ public class GlobalDataKeeper : MonoBehaviour
     public void LoadProfileData()
     {
         SQLSaver.OpenDB(SQLSaver.DBPath_player, false);
-        bool isNew;
         using (var command = SQLSaver.Command("SELECT COUNT(*) FROM players"))
-            isNew = Convert.ToInt64(command.ExecuteScalar()) == 0;
-        SQLSaver.CloseDB();
-
-        if (isNew)
         {
-            CreateNewProfile();
-            return;
+            if (Convert.ToInt64(command.ExecuteScalar()) == 0)
+            {
+                SQLSaver.CloseDB();
+                CreateNewProfile();
+                return;
+            }
         }
 
         var profile = new PlayerProfile();
         var config = new GameConfig();
-        SQLSaver.OpenDB(SQLSaver.DBPath_player, false);
         using (var reader = SQLSaver.Command("SELECT playerName, tutorialPassed FROM players WHERE id = 1").ExecuteReader())
         {
             if (reader.Read())
