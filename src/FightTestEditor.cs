@@ -85,21 +85,20 @@ public class FightTestEditor : MonoBehaviour
     /// </summary>
     public void OnChangeProfileHealth()
     {
-        Fighter fighter = GameplayController.runtime.fighters.profileFighter;
-        m_fightCanvasView.HealthBars.Player.SetHealth(fighter.health);
-        if (GameplayController.runtime.isFighting && fighter.health <= 0)
-        {
-            EndFight(false);
-        }
+        OnChangeHealth(GameplayController.runtime.fighters.profileFighter, m_fightCanvasView.HealthBars.Player, false);
     }
 
     public void OnChangeEnemyHealth()
     {
-        Fighter fighter = GameplayController.runtime.fighters.enemyFighter;
-        m_fightCanvasView.HealthBars.Enemy.SetHealth(fighter.health);
+        OnChangeHealth(GameplayController.runtime.fighters.enemyFighter, m_fightCanvasView.HealthBars.Enemy, true);
+    }
+
+    private void OnChangeHealth(Fighter fighter, LifeBarView bar, bool winWhenEmpty)
+    {
+        bar.SetHealth(fighter.health);
         if (GameplayController.runtime.isFighting && fighter.health <= 0)
         {
-            EndFight(true);
+            EndFight(winWhenEmpty);
         }
     }
 
