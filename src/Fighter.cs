@@ -15,7 +15,7 @@ public class Fighter : MonoBehaviour
     private AnimationSet m_currentSet;
 
     /// <summary>
-    /// Frozen at the end of a fight; a frozen fighter plays no new set until StopFreeze.
+    /// Frozen at the end of a fight; a frozen fighter plays no new set until StopFreeze or ResetFighter.
     /// </summary>
     private bool m_isFrozen;
 
@@ -44,10 +44,11 @@ public class Fighter : MonoBehaviour
     }
 
     /// <summary>
-    /// Full health and energy for a new fight.
+    /// Full health and energy, and free to move, for a new fight.
     /// </summary>
     public void ResetFighter()
     {
+        m_isFrozen = false;
         health = maxHealth;
         energy = maxEnergy;
         isBlocking = false;

@@ -58,12 +58,12 @@ public class UIInventoryController : MonoBehaviour
         GlobalDataKeeper.runtime.SaveSelectedInventory();
     }
 
-    // Lists the owned, shown items of the category, starting at the one the character has on.
+    // Lists the owned, shown items of the category, starting at the one the profile wears.
     private void ShowCategory(InventoryCategory category)
     {
         ItemType type = category == InventoryCategory.Packs ? ItemType.Pack : category == InventoryCategory.Swords ? ItemType.Sword : ItemType.Shield;
         m_items = GlobalDataKeeper.runtime.selectedProfile.itemsBought.Where(i => !i.isHidden && i.ItemType == type).ToList();
-        m_selectedIndex = Math.Max(0, m_items.IndexOf(PlayerEditor.runtime.selectedCopy.itemsWeared.FirstOrDefault(i => i.ItemType == type)));
+        m_selectedIndex = Math.Max(0, m_items.IndexOf(GlobalDataKeeper.runtime.selectedProfile.itemsWeared.FirstOrDefault(i => i.ItemType == type)));
         PlayerEditor.runtime.characterPrefab.LoadCharacter();
     }
 

@@ -202,14 +202,18 @@ public class UserSessionManager : IWManager<UserSessionManager>, IUserSessionMan
             yield return null;
         }
 
-        // If the file is missing, the coroutine exits clearing the trigger flag and the callbacks,
-        // so a later save starts a new upload.
+        // If the file is missing, every queued failure callback gets the error, then the coroutine
+        // exits clearing the trigger flag and the callbacks, so a later save starts a new upload.
         var profileDBPath = GlobalDataKeeper.GetPersistentDataPath() + "/" + SQLSaver.DBPath_player;
 
         // Has database been saved to disk yet?
         if (!File.Exists(profileDBPath))
         {
             Debug.LogError("DBProfile file has not been found");
+            foreach (var onSavingFailed in m_savingUserProgressOnFailedCallbacks)
+            {
+                onSavingFailed.SafeInvoke("DBProfile file has not been found");
+            }
             m_savingUserProgressOnCompleteCallbacks.Clear();
             m_savingUserProgressOnFailedCallbacks.Clear();
             m_savingUserProgressTriggered = false;

@@ -129,6 +129,12 @@ public class RewardsTests : EngineTest
         Assert.Equal(1, gameplay.SurvivalModeEnemyIndex);
         UnityEngine.Object.FindObjectOfType<FightView>().AfterCountDownEvent();
         Engine.Run(1.1f);
+        // The next fight starts with both fighters free: the A key plays its set again.
+        Input.PressKey(KeyCode.A);
+        Engine.Step();
+        Input.SetMouse("up", 0, 0);
+        Engine.Step();
+        Assert.NotNull(gameplay.fighters.profileFighter.GetCurrentSet());
         EndFight(false);
 
         SurvivalModeEndGameView panel = Child<SurvivalModeEndGameView>("SurvivalModeLoosePanel");

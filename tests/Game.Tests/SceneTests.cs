@@ -133,6 +133,10 @@ public class SceneTests : EngineTest
         // Packs and shields are worn on the way; the last pack worn stays on.
         Assert.Equal(new[] { "Helmet01", "Pack02", "Shield01", "Sword01" },
                      GlobalDataKeeper.runtime.selectedProfile.itemsWeared.Where(i => i.ItemType != ItemType.Ability).Select(i => i.id).OrderBy(id => id));
+        tester.OnStartTestButtonClick();
+        Engine.Run(20f);
+        Assert.Equal("Test has been finished successfully, total combinations tested: 8, target combinations = 8",
+                     Field<Text>(tester, "m_infoLabel").text);
     }
 
     [Fact]

@@ -128,9 +128,10 @@ public class StorageTests : EngineTest
     {
         SignIn("dave");
         File.Delete(DBFilePath);
-        Session.SaveUserProgress(null, null);
+        string failure = null;
+        Session.SaveUserProgress(null, error => failure = error);
         Engine.Run(6f);
-        Assert.True(Printed("DBProfile file has not been found"));
+        Assert.Equal("DBProfile file has not been found", failure);
         Assert.Empty(Rows("ProfileDBs"));
 
         GlobalDataKeeper.runtime.SaveSelectedInventory();
