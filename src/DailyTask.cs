@@ -12,6 +12,8 @@ public class DailyTask
 
     public int Target { get; set; }
 
+    public DailyTaskEvent CountedEvent { get; set; }
+
     public int Progress { get; set; }
 
     public bool RewardTaken { get; set; }
@@ -32,4 +34,16 @@ public class DailyTask
     {
         return Progress >= Target;
     }
+}
+
+/// <summary>
+/// The game event that a daily task counts towards its target.
+/// </summary>
+public enum DailyTaskEvent
+{
+    ArenaFightPlayed,
+    ArenaFightWon,
+    SurvivalFightPlayed,
+    AbilityUsed,
+    ChickenKilled
 }

@@ -7,7 +7,8 @@ using UnityEngine;
 
 /// <summary>
 /// The day's tasks, drawn at random from the "dailyTasks" section of the game data and kept in
-/// persistent data with their progress; a new day draws new ones.
+/// persistent data with their progress; a new day draws new ones. Each task counts one game event:
+/// a finished fight (by its mode and result), a used ability or a killed bonus chicken.
 /// </summary>
 public class DailyTasksController : SingletonGameObject<DailyTasksController>
 {
@@ -29,6 +30,50 @@ public class DailyTasksController : SingletonGameObject<DailyTasksController>
 
     private DailyTasksData m_data;
     private DailyTasksState m_state;
+
+    protected override void Init()
+    {
+        base.Init();
+        ChickenController.EventChickenKilled += OnChickenKilled;
+    }
+
+    private void OnDestroy()
+    {
+        ChickenController.EventChickenKilled -= OnChickenKilled;
+    }
+
+    /// <summary>
+    /// GameplayController.EventGameFinished: an arena (PvP) fight counts as played and, when won, as
+    /// won; a survival fight counts as played.
+    /// </summary>
+    public void OnGameFinished()
+    {
+        if (GameplayController.runtime.isPvP)
+        {
+            CountEvent(DailyTaskEvent.ArenaFightPlayed);
+            if (GameplayController.runtime.isWin)
+                CountEvent(DailyTaskEvent.ArenaFightWon);
+        }
+
+        if (GameplayController.runtime.IsSurvivalMode)
+            CountEvent(DailyTaskEvent.SurvivalFightPlayed);
+    }
+
+    private void OnChickenKilled()
+    {
+        CountEvent(DailyTaskEvent.ChickenKilled);
+    }
+
+    /// <summary>
+    /// Each of today's tasks that counts the event moves one step; the progress is kept.
+    /// </summary>
+    public void CountEvent(DailyTaskEvent taskEvent)
+    {
+        UpdateTodayTasks();
+        foreach (var task in m_state.Tasks.Where(t => t.CountedEvent == taskEvent))
+            task.Progress++;
+        SaveState();
+    }
 
     public void GetCurrentDailyTasksList(Action<List<DailyTask>> onSuccess, Action<string> onFail)
     {
@@ -151,6 +196,7 @@ public class DailyTasksController : SingletonGameObject<DailyTasksController>
             {
                 TaskId = definition.TaskId,
                 Target = definition.Target,
+                CountedEvent = definition.CountedEvent,
                 Rewards = new Dictionary<RewardType, int>(definition.Rewards)
             });
         }

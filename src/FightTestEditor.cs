@@ -27,6 +27,9 @@ public class FightTestEditor : MonoBehaviour
     private void Awake()
     {
         runtime = this;
+
+        // The day's tasks count this scene's finished fights.
+        GameplayController.runtime.EventGameFinished += SingletonGameObject<DailyTasksController>.Instance.OnGameFinished;
     }
 
     /// <summary>

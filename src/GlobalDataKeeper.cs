@@ -8,7 +8,7 @@ using UnityEngine;
 /// <summary>
 /// Holds the game data (items, animation sets) and the player's profile and options, and saves them
 /// to the local database. A scene object: its Awake makes it GlobalDataKeeper.runtime, loads
-/// everything and starts the data-storage and session services.
+/// everything and starts the data-storage and session services and the daily tasks.
 /// </summary>
 public class GlobalDataKeeper : MonoBehaviour
 {
@@ -44,6 +44,9 @@ public class GlobalDataKeeper : MonoBehaviour
         // Starts the data-storage and session services: the first Instance makes their managers.
         _ = IWService<DataStorageService, IDataStorageManager>.Instance;
         _ = IWService<UserSessionService, IUserSessionManager>.Instance;
+
+        // The day's tasks count the game's events from the start.
+        _ = SingletonGameObject<DailyTasksController>.Instance;
     }
 
     #region static helpers

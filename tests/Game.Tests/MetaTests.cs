@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using Parse;
 using UnityEngine;
@@ -84,15 +85,17 @@ public class MetaTests : EngineTest
     [Fact]
     public void UserProfilePanelShowsNameStatisticsPremiumAndFacebookState()
     {
-        StatisticsController.Instance.StatisticsData.ArenaFightsCount = 6;
-        StatisticsController.Instance.StatisticsData.ArenaWinsCount = 4;
+        foreach (bool win in new[] { true, false, true })
+            StatisticsController.Instance.LogArenaFight(win);
+        Engine.Reset();
+        Add<GlobalDataKeeper>();
         PersistentDataManager.Instance.SetValue("localPlayer_LoginedToFacebook", true);
         PersistentDataManager.Instance.SetValue("localPlayer_FacebookID", "1001");
         var panel = Add<UIUserProfilePanel>();
         panel.Show();
 
         Assert.Equal(Profile.playerName, Field<Text>(panel, "m_playerNameLabel").text);
-        Assert.Equal("Arena fights: 6\nWins: 67%", Field<Text>(panel, "m_statisticsLabel").text);
+        Assert.Equal("Arena fights: 3\nWins: 67%", Field<Text>(panel, "m_statisticsLabel").text);
         Assert.True(Field<GameObject>(panel, "m_premiumAccountNotBoughtDummy").activeSelf);
         Assert.False(Field<GameObject>(panel, "m_premiumAccountBoughtDummy").activeSelf);
         Assert.False(Field<GameObject>(panel, "m_loginToFacebookDummy").activeSelf);
@@ -112,7 +115,7 @@ public class MetaTests : EngineTest
         Assert.Equal(ids.OrderBy(id => id), ids);
         Assert.Equal(("Description" + ids[0]).Localize(), Field<Text>(elements()[0], "m_description").text);
 
-        // Progress comes from game code outside the first commit: it is made on today's task itself.
+        // Progress is made on today's task itself here; play makes it in the next test.
         var done = Field<DailyTask>(elements()[2], "m_task");
         done.Progress = done.Target;
         panel.Hide();
@@ -138,6 +141,35 @@ public class MetaTests : EngineTest
         Engine.Step();
         Assert.Equal(2, elements().Length);
         Assert.Null(content.GetComponentInChildren<UIAddDailyTaskForAdElement>(false));
+    }
+
+    [Fact]
+    public void ArenaFightsAndAbilitiesMoveTheTasksThatCountThemAndACompletedOneIsClaimed()
+    {
+        AllTasksToday();
+        var gameplay = Add<GameplayController>();
+        gameplay.isPvP = true;
+        gameplay.FinishGame(true);
+        gameplay.FinishGame(true);
+        StatisticsController.Instance.LogAbilityUsageEvent(new Ability { id = "Ability05" });
+
+        var panel = Add<UIDailyTasksPanel>();
+        panel.Show();
+        var elements = Field<ScrollRect>(panel, "m_scrollList").content.GetComponentsInChildren<UIDailyTasksListElement>();
+        Assert.Equal("3:1/1 1:2/3 2:2/5 4:2/3 5:0/1 9:1/10 10:0/3",
+            string.Join(" ", elements.Select(e => Field<DailyTask>(e, "m_task").TaskId + ":" + Field<Text>(e, "m_progressText").text)));
+        Assert.True(Field<Button>(elements[0], "m_getRewardButton").gameObject.activeSelf);
+        Assert.False(Field<Button>(elements[1], "m_getRewardButton").gameObject.activeSelf);
+        int medals = Profile.medalsCount;
+        elements[0].OnGetRewardButtonClick();
+        Assert.Equal(medals + 5, Profile.medalsCount);
+    }
+
+    /// <summary>Every task of the game data is one of today's.</summary>
+    private static void AllTasksToday()
+    {
+        var tasks = GameData.Load<JsonObject>("dailyTasks")["Tasks"].Deserialize<List<DailyTask>>(GameData.Options);
+        PersistentDataManager.Instance.SetValue("dailyTasks_state", JsonSerializer.Serialize(new { Date = DateTime.Now.Date, Tasks = tasks }));
     }
 
     [Fact]
@@ -223,8 +255,9 @@ public class MetaTests : EngineTest
         Add<UIProfileStatsController>();
         Add<AudioControllerWrapper>();
         Profile.LastChickenDeathDate = DateTime.UtcNow.AddHours(-3);
+        AllTasksToday();
         int killed = 0;
-        ChickenController.EventChickenKilled = () => killed++;
+        ChickenController.EventChickenKilled += () => killed++;
         Add<ChickenController>();
         Engine.Step();
         Assert.NotNull(Find("Chicken(Clone)"));
@@ -247,6 +280,7 @@ public class MetaTests : EngineTest
         Input.SetMouse("down", 640, 360);
         Engine.Step();
         Assert.True(Find("Chicken(Clone)") == null && killed == 1);
+        Assert.Equal(1, DailyTasks().Single(t => t.CountedEvent == DailyTaskEvent.ChickenKilled).Progress);
         ChickenController.EventChickenKilled = null;
     }
 
