@@ -1,7 +1,7 @@
 // Stands in for the Android permission bridge: the device's runtime permissions, its permission request dialog
 // and the app's settings page. Granted permissions are kept in the persistent data path, as the device keeps them
-// between runs. A request is granted unless GAME_DENY_PERMISSIONS names the permission (comma separated);
-// GAME_DENY_FOREVER=1 makes the denial final ("never ask again"), so no rationale is shown.
+// between runs. A request is granted unless GAME_DENY_PERMISSIONS names the permission (comma separated); a name
+// written NAME:N is denied the first N times it is requested in a run and granted after. GAME_DENY_FOREVER=1 makes the denial final ("never ask again"), so no rationale is shown.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +17,7 @@ public class AndroidPermissionBridge : SingletonGameObject<AndroidPermissionBrid
     }
 
     private readonly HashSet<AndroidPermission> m_requested = new HashSet<AndroidPermission>();
+    private readonly Dictionary<AndroidPermission, int> m_denials = new Dictionary<AndroidPermission, int>();
 
     private static string GrantedFilePath
     {
@@ -28,10 +29,16 @@ public class AndroidPermissionBridge : SingletonGameObject<AndroidPermissionBrid
         get { return File.Exists(GrantedFilePath) ? File.ReadAllLines(GrantedFilePath).ToList() : new List<string>(); }
     }
 
-    private static bool IsDenied(AndroidPermission permission)
+    private bool IsDenied(AndroidPermission permission)
     {
         string denied = Environment.GetEnvironmentVariable("GAME_DENY_PERMISSIONS") ?? string.Empty;
-        return denied.Split(',').Any(name => name.Trim() == permission.ToString());
+        string[] entry = denied.Split(',').Select(name => name.Trim().Split(':')).FirstOrDefault(parts => parts[0] == permission.ToString());
+        if (entry == null) return false;
+        int times, count;
+        if (entry.Length < 2 || !int.TryParse(entry[1], out times)) return true;
+        m_denials.TryGetValue(permission, out count);
+        m_denials[permission] = count + 1;
+        return count < times;
     }
 
     public bool IsPermitted(AndroidPermission permission)

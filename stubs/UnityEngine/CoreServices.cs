@@ -62,7 +62,14 @@ namespace UnityEngine
             }
         }
 
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        public static RuntimePlatform platform
+        {
+            get
+            {
+                RuntimePlatform platform;
+                return Enum.TryParse(Environment.GetEnvironmentVariable("GAME_PLATFORM"), true, out platform) ? platform : RuntimePlatform.Android;
+            }
+        }
 
         public static bool runInBackground { get; set; }
 

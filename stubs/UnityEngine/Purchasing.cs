@@ -1,6 +1,7 @@
 // Stands in for the Unity IAP billing service (UnityEngine.Purchasing). No store is reached and nothing is charged:
 // Initialize hands the listener one product, with a price string, for every product registered; with no internet the
-// store waits for a connection (it neither initialises nor fails). A purchase answers unpaid (OnPurchaseFailed) unless a
+// store waits for a connection (it neither initialises nor fails); with GAME_PURCHASING_UNAVAILABLE=1 it fails
+// (OnInitializeFailed, PurchasingUnavailable). A purchase answers unpaid (OnPurchaseFailed) unless a
 // test's own call StoreStandIn.ApprovePurchases(true) approves it. A restore finds nothing and reports that it finished.
 using System;
 using System.Collections;
@@ -148,6 +149,11 @@ namespace UnityEngine.Purchasing
         {
             if (Application.internetReachability == NetworkReachability.NotReachable)
                 return;
+            if (Environment.GetEnvironmentVariable("GAME_PURCHASING_UNAVAILABLE") == "1")
+            {
+                listener.OnInitializeFailed(InitializationFailureReason.PurchasingUnavailable);
+                return;
+            }
 
             var store = new Store { Listener = listener };
             foreach (string id in builder.ProductIds)
