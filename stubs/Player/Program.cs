@@ -5,6 +5,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
+using System.Text.Json;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -12,6 +15,12 @@ public static class Program
 {
     /// <summary>The host never grants a purchase: the game's own grant, reached only after the store's answer.</summary>
     private static readonly string[] Refused = { "PremiumAccountController.PurchasePremiumAccount" };
+
+    /// <summary>The plain [Serializable] game objects that `add` built, each under its type's name.</summary>
+    private static readonly Dictionary<string, object> Plain = new Dictionary<string, object>();
+
+    /// <summary>Metadata tokens of the game's methods that its code calls, and of those that it hands on to a purchase as delegates.</summary>
+    private static HashSet<int> s_called, s_purchaseHandlers;
 
     private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
 
@@ -50,10 +59,12 @@ public static class Program
                 return true;
             case "add":
                 Type type = Wiring.FindType(words[1]) ?? throw new ArgumentException("No type " + words[1]);
-                Wiring.Add(type, words.Length > 2 ? FindObject(words[2]).transform : null);
+                if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type)) Wiring.Add(type, words.Length > 2 ? FindObject(words[2]).transform : null);
+                else if (type.Assembly == typeof(Program).Assembly && type.IsDefined(typeof(SerializableAttribute), false)) Plain[type.Name] = Activator.CreateInstance(type);
+                else throw new ArgumentException(type.Name + " is neither a component nor a serializable game class");
                 return true;
             case "call":
-                Call(words[1], words[2], words.Skip(3).ToArray());
+                if (!Call(words[1], words[2], words.Skip(3).ToArray())) return true;
                 break;
             case "set":
                 Set(words[1], words[2], string.Join(" ", words.Skip(3)));
@@ -111,6 +122,7 @@ public static class Program
 
     private static IEnumerable<object> Targets(string name, Type type)
     {
+        if (Plain.TryGetValue(name, out object plain)) return new[] { plain };
         GameObject go;
         try
         {
@@ -129,21 +141,118 @@ public static class Program
         return go.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == go);
     }
 
-    private static void Call(string objectName, string methodName, string[] args)
+    /// <summary>Calls the method unless the console refuses it; false when refused (nothing runs).</summary>
+    private static bool Call(string objectName, string methodName, string[] args)
     {
         Type named = Wiring.FindType(objectName);
         foreach (object target in Targets(objectName, named))
         {
             Type type = named != null && (target == null || named.IsInstanceOfType(target)) ? named : target.GetType();
-            MethodInfo method = type.GetMethods(Members).FirstOrDefault(m => m.Name == methodName && !(m.IsSpecialName && !m.IsPublic) && !Refused.Contains(m.DeclaringType.Name + "." + m.Name) && m.GetParameters().Count(p => !p.IsOptional && !typeof(Delegate).IsAssignableFrom(p.ParameterType)) <= args.Length && m.GetParameters().Length >= args.Length && (target != null || m.IsStatic));
+            // An overload whose plain parameters take all the arguments comes before one that would take an argument as a callback.
+            MethodInfo method = type.GetMethods(Members).Where(m => (m.Name == methodName || m.Name.EndsWith("." + methodName)) && !(m.IsSpecialName && !m.IsPublic) && m.GetParameters().Count(p => !p.IsOptional && !typeof(Delegate).IsAssignableFrom(p.ParameterType)) <= args.Length && m.GetParameters().Length >= args.Length && (target != null || m.IsStatic))
+                .OrderBy(m => m.GetParameters().Count(p => !typeof(Delegate).IsAssignableFrom(p.ParameterType)) >= args.Length ? 0 : 1).FirstOrDefault();
             if (method == null) continue;
+            string refusal = Refusal(method, args);
+            if (refusal != null)
+            {
+                Engine.Print("Refused: " + method.DeclaringType.Name + "." + method.Name + " " + refusal + "; nothing was changed");
+                return false;
+            }
             ParameterInfo[] ps = method.GetParameters();
             object[] values = ps.Select((p, i) => i < args.Length ? ConvertArg(args[i], p.ParameterType) : typeof(Delegate).IsAssignableFrom(p.ParameterType) ? Callback(p.ParameterType, p.Name) : p.DefaultValue).ToArray();
             object result = method.Invoke(method.IsStatic ? null : target, values);
             if (method.ReturnType != typeof(void)) Engine.Print(methodName + " returned " + Describe(result));
-            return;
+            return true;
         }
         throw new ArgumentException("No method " + methodName + " with " + args.Length + " arguments on " + objectName);
+    }
+
+    /// <summary>
+    /// Why `call` may not run the method, or null. It reaches a method written in the source that a button, a key or an
+    /// animation event could reach: never one that the compiler made (a lambda, a local function), a store listener's
+    /// member, a handler that runs only after the store's answer, the premium grant, or a write or delete of the premium
+    /// accounts table.
+    /// </summary>
+    private static string Refusal(MethodInfo m, string[] args)
+    {
+        if (m.Name.Contains('<') || m.DeclaringType.IsDefined(typeof(CompilerGeneratedAttribute)) || (m.IsDefined(typeof(CompilerGeneratedAttribute)) && !m.IsSpecialName))
+            return "is made by the compiler (a lambda or a local function), not written in the source";
+        Type listener = StoreInterfaces(m.DeclaringType).FirstOrDefault(i => m.DeclaringType.GetInterfaceMap(i).TargetMethods.Any(t => t.MethodHandle == m.MethodHandle));
+        if (listener != null)
+            return "answers the store (" + listener.Name + ")";
+        if (IsPurchaseHandler(m))
+            return "is a handler that the game hands on to a purchase and never calls: it runs only after the store's answer";
+        if (Refused.Contains(m.DeclaringType.Name + "." + m.Name))
+            return "grants what only a paid purchase grants";
+        string premiumTable = Wiring.FindType("PremiumAccountController")?.GetField("PremiumAccountsTableName", BindingFlags.Public | BindingFlags.Static)?.GetValue(null) as string;
+        if (premiumTable != null && !m.Name.StartsWith("Get") && args.Contains(premiumTable))
+            return "would write or delete in the premium accounts table " + premiumTable;
+        return null;
+    }
+
+    /// <summary>The billing service's interfaces (IStoreListener and the like) that a type implements.</summary>
+    private static IEnumerable<Type> StoreInterfaces(Type type)
+    {
+        return type.GetInterfaces().Where(i => i.Namespace == typeof(UnityEngine.Purchasing.IStoreListener).Namespace);
+    }
+
+    /// <summary>
+    /// Whether the game's code never calls the method and hands it on as a delegate (ldftn) to a purchase: the member that
+    /// takes the delegate (an event field it is added to, or the method it is passed to) belongs to a store listener or
+    /// speaks of a purchase in its name (EventPremiumAccountPurchasedSuccessfully, PurchasePremiumAccount).
+    /// </summary>
+    private static bool IsPurchaseHandler(MethodInfo method)
+    {
+        if (s_called == null)
+        {
+            s_called = new HashSet<int>();
+            s_purchaseHandlers = new HashSet<int>();
+            Dictionary<ushort, OpCode> codes = typeof(OpCodes).GetFields(BindingFlags.Public | BindingFlags.Static).Select(f => (OpCode)f.GetValue(null)).ToDictionary(o => (ushort)o.Value);
+            const BindingFlags declared = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+            foreach (Type t in typeof(Program).Assembly.GetTypes())
+            {
+                foreach (MethodBase m in t.GetMethods(declared).Cast<MethodBase>().Concat(t.GetConstructors(declared)))
+                {
+                    byte[] il = m.GetMethodBody()?.GetILAsByteArray() ?? new byte[0];
+                    var handedOn = new List<int>();
+                    for (int i = 0; i < il.Length;)
+                    {
+                        OpCode op = codes[il[i] == 0xFE ? (ushort)(0xFE00 | il[i + 1]) : il[i]];
+                        i += op.Size;
+                        int token = op.OperandType == OperandType.InlineMethod || op.OperandType == OperandType.InlineField ? BitConverter.ToInt32(il, i) : 0;
+                        if (op == OpCodes.Ldftn || op == OpCodes.Ldvirtftn) handedOn.Add(token);
+                        else if (op == OpCodes.Call || op == OpCodes.Callvirt) s_called.Add(token);
+                        if (handedOn.Count > 0 && (op == OpCodes.Call || op == OpCodes.Callvirt || op == OpCodes.Stfld || op == OpCodes.Stsfld))
+                        {
+                            MemberInfo taker = Resolve(m, token);
+                            if (taker != null && taker.DeclaringType != typeof(Delegate))
+                            {
+                                if (taker.Name.Contains("Purchase") || StoreInterfaces(taker.DeclaringType).Any()) s_purchaseHandlers.UnionWith(handedOn);
+                                handedOn.Clear();
+                            }
+                        }
+                        i += op.OperandType == OperandType.InlineNone ? 0
+                            : op.OperandType == OperandType.ShortInlineBrTarget || op.OperandType == OperandType.ShortInlineI || op.OperandType == OperandType.ShortInlineVar ? 1
+                            : op.OperandType == OperandType.InlineVar ? 2
+                            : op.OperandType == OperandType.InlineI8 || op.OperandType == OperandType.InlineR ? 8
+                            : op.OperandType == OperandType.InlineSwitch ? 4 + 4 * BitConverter.ToInt32(il, i) : 4;
+                    }
+                }
+            }
+        }
+        return method.Module == typeof(Program).Module && s_purchaseHandlers.Contains(method.MetadataToken) && !s_called.Contains(method.MetadataToken);
+    }
+
+    private static MemberInfo Resolve(MethodBase m, int token)
+    {
+        try
+        {
+            return m.Module.ResolveMember(token, m.DeclaringType.IsGenericType ? m.DeclaringType.GetGenericArguments() : null, m.IsGenericMethod ? m.GetGenericArguments() : null);
+        }
+        catch (ArgumentException)
+        {
+            return null;
+        }
     }
 
     private static void Set(string objectName, string memberName, string value)
@@ -165,7 +274,7 @@ public static class Program
         if (text == "null") return null;
         if (typeof(Delegate).IsAssignableFrom(type)) return Callback(type, text);
         if (type.IsEnum) return Enum.Parse(type, text, true);
-        if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)))
+        if (type.IsArray || (type.IsGenericType && type.GetGenericArguments().Length == 1 && type.IsAssignableFrom(typeof(List<>).MakeGenericType(type.GetGenericArguments()))))
         {
             Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
             object[] items = text.Length == 0 ? new object[0] : text.Split(',').Select(item => ConvertArg(item.Trim(), element)).ToArray();
@@ -178,21 +287,40 @@ public static class Program
         }
         if (type.IsAssignableFrom(typeof(Dictionary<string, object>)))
         {
-            var dictionary = new Dictionary<string, object>();
-            foreach (var p in System.Text.Json.JsonDocument.Parse(text).RootElement.EnumerateObject())
-                dictionary[p.Name] = p.Value.ValueKind == System.Text.Json.JsonValueKind.String ? p.Value.GetString()
-                    : p.Value.ValueKind == System.Text.Json.JsonValueKind.Number ? (p.Value.TryGetInt64(out long l) ? l : (object)p.Value.GetDouble())
-                    : (object)(p.Value.ValueKind == System.Text.Json.JsonValueKind.True);
-            return dictionary;
+            return FromJson(JsonDocument.Parse(text).RootElement);
         }
-        if (type == typeof(Vector3) || type == typeof(Vector2))
+        if (type == typeof(Vector3) || type == typeof(Vector2) || type == typeof(Color))
         {
             float[] f = text.Trim('(', ')').Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+            if (type == typeof(Color)) return new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1f);
             return type == typeof(Vector2) ? (object)new Vector2(f[0], f[1]) : new Vector3(f[0], f[1], f[2]);
         }
         if (type == typeof(GameObject)) return FindObject(text);
         if (typeof(Component).IsAssignableFrom(type)) return FindObject(text).GetComponent(type);
         return Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>A JSON value as Parse's JSON gives it: objects as dictionaries, arrays as lists, whole numbers as long, null as null.</summary>
+    private static object FromJson(JsonElement e)
+    {
+        switch (e.ValueKind)
+        {
+            case JsonValueKind.Object:
+                var dictionary = new Dictionary<string, object>();
+                foreach (JsonProperty p in e.EnumerateObject()) dictionary[p.Name] = FromJson(p.Value);
+                return dictionary;
+            case JsonValueKind.Array:
+                return e.EnumerateArray().Select(FromJson).ToList();
+            case JsonValueKind.String:
+                return e.GetString();
+            case JsonValueKind.Number:
+                return e.TryGetInt64(out long l) ? l : (object)e.GetDouble();
+            case JsonValueKind.True:
+            case JsonValueKind.False:
+                return e.ValueKind == JsonValueKind.True;
+            default:
+                return null;
+        }
     }
 
     /// <summary>A delegate that prints its arguments when it is called.</summary>
@@ -242,10 +370,15 @@ public static class Program
             if (c is Scrollbar sb) part += " value=" + sb.value.ToString("0.###", CultureInfo.InvariantCulture);
             if (c is Graphic g && g.color != Color.white) part += " " + g.color;
             if (c is Renderer r && r.material.GetColor("_TintColor") != Color.white) part += " tint " + r.material.GetColor("_TintColor");
-            if (c is Animation an && an.playing != null) part += " playing " + an.playing;
+            if (c is Renderer ro && ro.material.GetTextureOffset("_MainTex") != Vector2.zero) part += " offset " + ro.material.GetTextureOffset("_MainTex");
+            if (c is Image im && im.material.GetColor("_TintColor") != Color.white) part += " material tint " + im.material.GetColor("_TintColor");
+            if (c is ParticleSystem ps && ps.isPlaying) part += " playing";
+            if (c is Rigidbody rb) part += (rb.isKinematic ? " kinematic" : "") + (rb.velocity != Vector3.zero ? " velocity " + rb.velocity : "");
+            if (c is Animation an && !string.IsNullOrEmpty(an.playing)) part += " playing " + an.playing;
             if (c is Animator am && am.triggers.Count > 0) part += " triggers " + string.Join(",", am.triggers.Distinct());
             parts.Add(part);
         }
+        if (go.tag != "Untagged") parts.Add("tag " + go.tag);
         if (go.transform.localPosition != Vector3.zero) parts.Add("at " + go.transform.localPosition);
         if (go.transform.localRotation != Quaternion.identity) parts.Add("rotation " + go.transform.localRotation);
         Engine.Print(indent + (go.activeSelf ? "" : "[inactive] ") + go.name + (parts.Count > 0 ? ": " + string.Join(", ", parts) : ""));
