@@ -1,15 +1,14 @@
-using System;
 using UnityEngine;
 
 /// <summary>
-/// The root of a window (Resources/Windows/&lt;Name&gt;.json): names its controller's type and holds its view.
+/// The root of a window (Resources/Windows/&lt;Name&gt;.json): holds its controller beside it and its view.
 /// </summary>
 public class IWUIWindow : MonoBehaviour
 {
-    [SerializeField]
-    private string m_controllerType = string.Empty;
-
-    public IWWindowController Controller { get; private set; }
+    public IWWindowController Controller
+    {
+        get { return GetComponent<IWWindowController>(); }
+    }
 
     public IWUIWindowView View
     {
@@ -18,9 +17,8 @@ public class IWUIWindow : MonoBehaviour
 
     public void Open()
     {
-        if (!string.IsNullOrEmpty(m_controllerType))
+        if (Controller != null)
         {
-            Controller = (IWWindowController)Activator.CreateInstance(Type.GetType(m_controllerType));
             Controller.ShowWindow(this, Controller.CreateModel());
         }
     }

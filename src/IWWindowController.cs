@@ -1,7 +1,10 @@
+using UnityEngine;
+
 /// <summary>
-/// A window's controller: creates the window's model and hands it to the window's view.
+/// A window's controller, a component of the window, so that its buttons' clicks reach it: creates the
+/// window's model and hands it to the window's view.
 /// </summary>
-public class IWWindowController
+public class IWWindowController : MonoBehaviour
 {
     public IWWindowModel Model { get; private set; }
 
