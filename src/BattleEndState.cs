@@ -1,7 +1,8 @@
 using System;
 
 /// <summary>
-/// The finished battle, won or lost; the battle window ends the fight and the session on it.
+/// The finished battle, won or lost; the battle window ends the fight and the session on it. The
+/// battle's room is no longer one to rejoin.
 /// </summary>
 public class BattleEndState : IBattleEndState
 {
@@ -18,6 +19,8 @@ public class BattleEndState : IBattleEndState
 
     public void BeginState(NetworkSession networkSession)
     {
+        var profile = IWService<UserSessionService, IUserSessionManager>.Instance.Manager.CurrentUserProfile as KnightsUserProfile;
+        if (profile != null) { profile.LastRoomId = null; }
     }
 
     public void EndState()

@@ -15,7 +15,6 @@ public class GamePlayerAdapter
     public void SetHealthForUnit(int unitId, int health)
     {
         FightController.instance.PlayerUnit.Health = health;
-        FightController.instance.OnUpdateHealthEvent.SafeInvoke(FightController.instance.PlayerUnit);
     }
 
     public void StopSession()

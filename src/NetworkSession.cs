@@ -49,7 +49,7 @@ public class NetworkSession : MonoBehaviour
 
         m_previousState = CurrentState;
         CurrentState = state;
-        Debug.Log("NetworkSession: " + (state == null ? "no state" : state.GetType().Name));
+        Debug.Log(name + ": " + (state == null ? "no state" : state.GetType().Name));
         OnSessionStateChanged.SafeInvoke();
 
         if (state != null)
@@ -69,6 +69,16 @@ public class NetworkSession : MonoBehaviour
         ChangeState(new NetworkConnectionState());
     }
 
+    public void ToReadyForMatchmakingState()
+    {
+        ChangeState(new ReadyForMatchmakingState());
+    }
+
+    public void ToMatchmakingState()
+    {
+        ChangeState(new MatchmakingState());
+    }
+
     public void ToBattleProcessState()
     {
         ChangeState(new BattleProcessState());
@@ -86,7 +96,7 @@ public class NetworkSession : MonoBehaviour
             CurrentState = null;
         }
 
-        Debug.Log("NetworkSession: stopped");
+        Debug.Log(name + ": stopped");
         Destroy(gameObject);
     }
 

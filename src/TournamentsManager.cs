@@ -1,12 +1,16 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
 /// Tournaments of online PvP. The active tournament and its awards are defined in the game data
-/// ("activeTournament"); none when the section is missing.
+/// ("activeTournament"); none when the section is missing. Each battle's result is kept for the signed-in
+/// user on the game server.
 /// </summary>
 public class TournamentsManager : IWManager<TournamentsManager>, ITournamentsManager
 {
+    private const string TournamentSessionsTableName = "TournamentSessions";
+
     private TournamentInfo m_activeTournament;
 
     public TournamentInfo ActiveTournament
@@ -28,6 +32,9 @@ public class TournamentsManager : IWManager<TournamentsManager>, ITournamentsMan
         }
 
         Debug.Log("Tournament battle " + (isWinner ? "won" : "lost"));
-        callback.SafeInvoke(null);
+        var session = new Dictionary<string, object>();
+        session.Add("userId", IWService<DataStorageService, IDataStorageManager>.Instance.Manager.SessionId);
+        session.Add("isWinner", isWinner);
+        IWService<DataStorageService, IDataStorageManager>.Instance.Manager.SaveObject(session, TournamentSessionsTableName, (obj, error) => callback.SafeInvoke(error));
     }
 }

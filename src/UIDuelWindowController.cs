@@ -1,6 +1,7 @@
 /// <summary>
 /// Controller of the PvP window (Resources/Windows/UIDuelWindow): finds the session when the window
-/// opens and passes its state changes, and its updates as matchmaking info, to the model.
+/// opens and passes its state changes, and its updates as matchmaking info, to the model; its search,
+/// cancel and ready buttons move the session through matchmaking.
 /// </summary>
 public class UIDuelWindowController : IWWindowController
 {
@@ -44,5 +45,23 @@ public class UIDuelWindowController : IWWindowController
     {
         UIDuelWindowModel viewModel = Model as UIDuelWindowModel;
         viewModel.OnUpdateMatchmakingInfo.SafeInvoke(sessionState.GetDescription());
+    }
+
+    public void OnSearchButtonEvent()
+    {
+        UIDuelWindowModel viewModel = Model as UIDuelWindowModel;
+        viewModel.ActiveNetworkSession.ToMatchmakingState();
+    }
+
+    public void OnCancelSearchButtonEvent()
+    {
+        UIDuelWindowModel viewModel = Model as UIDuelWindowModel;
+        viewModel.ActiveNetworkSession.ToReadyForMatchmakingState();
+    }
+
+    public void OnBattleReadyButtonEvent()
+    {
+        UIDuelWindowModel viewModel = Model as UIDuelWindowModel;
+        viewModel.ActiveNetworkSession.NetworkManager.SetReady();
     }
 }

@@ -1,24 +1,12 @@
-using System;
+using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class PvPTests : EngineTest
 {
-    /// <summary>A state of the missing matchmaking code, reporting a given session type.</summary>
-    private class TestState : IBattleReadyState
-    {
-        public int Type;
-        public bool IsMeReady { get; set; }
-        public Action<INetworkSessionState> OnSessionUpdate { get; set; }
-        public int SessionType => Type;
-        public void BeginState(NetworkSession networkSession) { }
-        public void EndState() { }
-        public string GetDescription() => "test state";
-    }
-
     private static int Count(string text)
     {
         return Engine.Output.Count(line => line.Contains(text));
@@ -33,6 +21,54 @@ public class PvPTests : EngineTest
     {
         ((UserSessionManager)IWService<UserSessionService, IUserSessionManager>.Instance.Manager).CurrentUserProfile = new KnightsUserProfile { LastRoomId = roomId };
         return Add<NetworkSession>();
+    }
+
+    /// <summary>The fight scene with its fight under way, and the network battle's fight controller.</summary>
+    private static FightController StartFight()
+    {
+        Add<GlobalDataKeeper>();
+        Add<AudioControllerWrapper>();
+        Add<UIController>();
+        Add<GameplayController>();
+        var fight = Add<FightController>();
+        FightTestEditor.runtime.levelIndex = 1;
+        FightTestEditor.runtime.StartGP();
+        Object.FindObjectOfType<FightView>().AfterCountDownEvent();
+        Engine.Run(1.1f);
+        return fight;
+    }
+
+    private static bool Shown(IWUIWindow window, string field)
+    {
+        return Field<Component>(window.View, field).gameObject.activeSelf;
+    }
+
+    private static UIDuelWindowController Duel(IWUIWindow window)
+    {
+        return (UIDuelWindowController)window.Controller;
+    }
+
+    private static NetworkSession Session(IWUIWindow window)
+    {
+        return ((UIDuelWindowModel)window.Controller.Model).ActiveNetworkSession;
+    }
+
+    /// <summary>Two clients with their PvP windows, both searching. A window takes the first live session, so the
+    /// second client sits under a root made before the first one.</summary>
+    private static IWUIWindow[] TwoClientsSearching()
+    {
+        var earlierRoot = new GameObject("earlier root");
+        Add<NetworkSession>();
+        IWUIWindow first = IWUIManager.Instance.ShowWindow("UIDuelWindow");
+        Wiring.Add<NetworkSession>(earlierRoot.transform);
+        IWUIWindow[] windows = { first, IWUIManager.Instance.ShowWindow("UIDuelWindow") };
+        Engine.RunFrames(3);
+        foreach (IWUIWindow window in windows)
+        {
+            Duel(window).OnSearchButtonEvent();
+            Engine.RunFrames(2);
+        }
+        return windows;
     }
 
     private static NetworkManager ClientThatLeftRoom(string roomId, bool leave)
@@ -91,8 +127,7 @@ public class PvPTests : EngineTest
     [Fact]
     public void ReconnectionStateRetriesForThirtySecondsThenKillsThePlayersUnitAndStopsFightAndSession()
     {
-        var fight = Add<FightController>();
-        fight.PlayerUnit.Health = 100;
+        var fight = StartFight();
         var session = Add<NetworkSession>();
         Engine.RunFrames(5);
         session.NetworkManager.Offline = true;
@@ -103,7 +138,8 @@ public class PvPTests : EngineTest
         Assert.False(session == null);
 
         Engine.Run(1.5f);
-        Assert.Equal(0, fight.PlayerUnit.Health);
+        Assert.True(Printed("Fight lost"));
+        Assert.Equal(0, GameplayController.runtime.fighters.profileFighter.health);
         Assert.True(fight == null);
         Assert.True(session == null);
     }
@@ -120,42 +156,64 @@ public class PvPTests : EngineTest
     }
 
     [Fact]
-    public void UIPvPviewShowsTheButtonsOfEachStateAndBothIds()
+    public void SearchShowsTheMatchmakingLabelAndLoaderAndCancelGoesBackToTheSearchButton()
     {
         var session = Add<NetworkSession>();
         session.NetworkManager.Offline = true;
         Engine.RunFrames(3);
-        IWUIWindowView view = IWUIManager.Instance.ShowWindow("UIDuelWindow").View;
-        GameObject close = Field<Button>(view, "closeButton").gameObject, search = Field<Button>(view, "searchButton").gameObject,
-            cancel = Field<Button>(view, "cancelSearchButton").gameObject, ready = Field<Button>(view, "battleReadyButton").gameObject,
-            waiting = Field<Text>(view, "waiingForPlayersReadyLabel").gameObject;
-        Assert.True(close.activeSelf && !search.activeSelf && !cancel.activeSelf);
+        IWUIWindow window = IWUIManager.Instance.ShowWindow("UIDuelWindow");
+        Assert.True(Shown(window, "closeButton") && !Shown(window, "searchButton"));
 
         session.NetworkManager.Offline = false;
         Engine.Run(5f);
-        Assert.True(close.activeSelf && search.activeSelf);
+        Duel(window).OnSearchButtonEvent();
+        Engine.RunFrames(2);
+        Assert.Equal("Matchmaking - Players=1", Field<Text>(window.View, "matchmakingLabel").text);
+        Assert.True(Shown(window, "matchmakingLoader") && Shown(window, "cancelSearchButton") && !Shown(window, "searchButton"));
 
-        session.ChangeState(new TestState { Type = NetworkSessionType.MATIMG });
-        Assert.True(!close.activeSelf && !search.activeSelf && cancel.activeSelf);
-
-        var other = ClientThatLeftRoom("duel", false);
-        session.NetworkManager.JoinRoom("duel");
-        Engine.Step();
-        var battleReady = new TestState { Type = NetworkSessionType.BETTLE_READY };
-        session.ChangeState(battleReady);
-        Assert.True(!cancel.activeSelf && ready.activeSelf && !waiting.activeSelf);
-
-        battleReady.IsMeReady = true;
-        battleReady.OnSessionUpdate(battleReady);
-        Assert.True(!ready.activeSelf && waiting.activeSelf);
-        Assert.Equal("id=" + session.NetworkManager.ClientId, Field<Text>(view, "playerIdLabel").text);
-        Assert.Equal("id=" + other.ClientId, Field<Text>(view, "enemyIdLabel").text);
+        Duel(window).OnCancelSearchButtonEvent();
+        Assert.True(Shown(window, "searchButton") && !Shown(window, "matchmakingLoader"));
+        Assert.False(session.NetworkManager.IsInRoom);
     }
 
     [Fact]
-    public void UIBattleWindowControllerPassesUpdatesReachesThePlayersUnitAndClosesOnALostSession()
+    public void ASecondClientSearchingMakesBothBattleReadyShowingTheOthersId()
     {
-        var fight = Add<FightController>();
+        IWUIWindow[] windows = TwoClientsSearching();
+        for (int i = 0; i < 2; i++)
+        {
+            Assert.IsType<BattleReadyState>(Session(windows[i]).CurrentState);
+            Assert.True(Shown(windows[i], "battleReadyButton") && !Shown(windows[i], "cancelSearchButton"));
+            Assert.Equal("id=" + Session(windows[1 - i]).NetworkManager.ClientId, Field<Text>(windows[i].View, "enemyIdLabel").text);
+        }
+    }
+
+    [Fact]
+    public void OneReadyClientShowsTheWaitingLabelOnItsOwnWindowOnly()
+    {
+        IWUIWindow[] windows = TwoClientsSearching();
+        Duel(windows[0]).OnBattleReadyButtonEvent();
+        Engine.RunFrames(2);
+        Assert.True(Shown(windows[0], "waiingForPlayersReadyLabel") && !Shown(windows[0], "battleReadyButton"));
+        Assert.True(!Shown(windows[1], "waiingForPlayersReadyLabel") && Shown(windows[1], "battleReadyButton"));
+    }
+
+    [Fact]
+    public void BothReadyStartTheBattleOnBothClientsAndTheProfileKeepsTheRoom()
+    {
+        ((UserSessionManager)IWService<UserSessionService, IUserSessionManager>.Instance.Manager).CurrentUserProfile = new KnightsUserProfile();
+        IWUIWindow[] windows = TwoClientsSearching();
+        foreach (IWUIWindow window in windows) { Duel(window).OnBattleReadyButtonEvent(); }
+        Engine.RunFrames(2);
+        Assert.All(windows, window => Assert.IsType<BattleProcessState>(Session(window).CurrentState));
+        Assert.Equal(Session(windows[1]).NetworkManager.RoomId, Profile().LastRoomId);
+        Assert.NotNull(Profile().LastRoomId);
+    }
+
+    [Fact]
+    public void UIBattleWindowButtonsReachTheProfileFighterWhoseHealthReachesTheWindowAndALostSessionClosesIt()
+    {
+        var fight = StartFight();
         var session = Add<NetworkSession>();
         Engine.RunFrames(5);
         IWUIWindow window = IWUIManager.Instance.ShowWindow("UIBattleWindow");
@@ -165,15 +223,23 @@ public class PvPTests : EngineTest
         bool idsUpdated = false;
         model.OnUpdateUnitHealth += unit => updated = unit;
         model.OnUpdateUnitsIdsEvent += () => idsUpdated = true;
+        ProfileFighter fighter = GameplayController.runtime.fighters.profileFighter;
 
-        session.GamePlayerAdapter.SetHealthForUnit(session.GamePlayerAdapter.PlayerUnitId, 40);
-        fight.OnUpdateUnitsIdsEvent();
         controller.OnAttackButtonEvent();
         controller.OnBlockButtonEvent();
+        Input.SetMouse("up", 0, 0);
+        Engine.Step();
+        Assert.Equal("Attack1", fighter.GetCurrentSet().name);
+        Assert.True(fighter.isBlocking);
+        Engine.Run(2f);
+        Assert.False(fighter.isBlocking);
+
+        fighter.health = 40;
+        Engine.Step();
+        fight.OnUpdateUnitsIdsEvent();
         Assert.Same(fight.PlayerUnit, updated);
         Assert.Equal(40, updated.Health);
         Assert.True(idsUpdated);
-        Assert.True(Printed("UnitController: attack") && Printed("UnitController: block"));
 
         session.ChangeState(null);
         Engine.Step();
@@ -182,8 +248,29 @@ public class PvPTests : EngineTest
     }
 
     [Fact]
+    public void TheEnemyAtZeroHealthEndsTheBattleWonAndTheResultIsStoredForTheUser()
+    {
+        StartFight();
+        IDataStorageManager storage = IWService<DataStorageService, IDataStorageManager>.Instance.Manager;
+        storage.SignInOrSignUp("tester", "secret", (id, error) => { });
+        var session = Add<NetworkSession>();
+        Engine.RunFrames(5);
+        session.ToBattleProcessState();
+        IWUIManager.Instance.ShowWindow("UIBattleWindow");
+
+        GameplayController.runtime.fighters.enemyFighter.health = 0;
+        Object.FindObjectOfType<LifebarsView>().OnUpdateEnemyLifeBar();
+        Assert.True(((IBattleEndState)session.CurrentState).IsWinner);
+        IList<IDictionary<string, object>> rows = null;
+        storage.GetObjectsWithFilter("TournamentSessions", new Dictionary<string, object> { { "userId", storage.SessionId } }, (found, error) => rows = found);
+        Engine.RunFrames(2);
+        Assert.Equal(true, rows.Single()["isWinner"]);
+    }
+
+    [Fact]
     public void BattleEndUpdatesTheTournamentStopsTheFightAndASecondLaterTheSession()
     {
+        Add<GameplayController>();
         var fight = Add<FightController>();
         var session = Add<NetworkSession>();
         Engine.RunFrames(5);
