@@ -65,14 +65,17 @@ public class DailyTasksController : SingletonGameObject<DailyTasksController>
     }
 
     /// <summary>
-    /// Each of today's tasks that counts the event moves one step; the progress is kept.
+    /// Each of today's tasks that counts the event moves one step; the progress is kept, and nothing
+    /// is written when no task counts the event.
     /// </summary>
     public void CountEvent(DailyTaskEvent taskEvent)
     {
         UpdateTodayTasks();
-        foreach (var task in m_state.Tasks.Where(t => t.CountedEvent == taskEvent))
+        List<DailyTask> counting = m_state.Tasks.Where(t => t.CountedEvent == taskEvent).ToList();
+        foreach (var task in counting)
             task.Progress++;
-        SaveState();
+        if (counting.Count > 0)
+            SaveState();
     }
 
     public void GetCurrentDailyTasksList(Action<List<DailyTask>> onSuccess, Action<string> onFail)

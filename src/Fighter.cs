@@ -48,7 +48,7 @@ public class Fighter : MonoBehaviour
     /// </summary>
     public void ResetFighter()
     {
-        m_isFrozen = false;
+        StopFreeze();
         health = maxHealth;
         energy = maxEnergy;
         isBlocking = false;
