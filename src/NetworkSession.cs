@@ -85,7 +85,8 @@ public class NetworkSession : MonoBehaviour
     }
 
     /// <summary>
-    /// Ends the current state without announcing a change and destroys the session with its connection.
+    /// Ends the current state, announces the session's end as a change to no state (as ChangeState does), and
+    /// destroys the session with its connection.
     /// </summary>
     public void StopSession()
     {
@@ -94,6 +95,7 @@ public class NetworkSession : MonoBehaviour
             CurrentState.OnSessionUpdate -= OnSessionUpdateHandler;
             CurrentState.EndState();
             CurrentState = null;
+            OnSessionStateChanged.SafeInvoke();
         }
 
         Debug.Log(name + ": stopped");

@@ -43,6 +43,11 @@ public class PvPTests : EngineTest
         return Field<Component>(window.View, field).gameObject.activeSelf;
     }
 
+    private static bool ReconnectionWindowShown()
+    {
+        return IWUIManager.Instance.GetComponentsInChildren<IWUIWindow>().Any(w => w.name == "ReconnectionWindow");
+    }
+
     private static UIDuelWindowController Duel(IWUIWindow window)
     {
         return (UIDuelWindowController)window.Controller;
@@ -130,6 +135,7 @@ public class PvPTests : EngineTest
         var fight = StartFight();
         var session = Add<NetworkSession>();
         Engine.RunFrames(5);
+        IWUIWindow window = IWUIManager.Instance.ShowWindow("UIBattleWindow");
         session.NetworkManager.Offline = true;
         session.ChangeState(new ReconnectionState("timeout"));
 
@@ -142,6 +148,8 @@ public class PvPTests : EngineTest
         Assert.Equal(0, GameplayController.runtime.fighters.profileFighter.health);
         Assert.True(fight == null);
         Assert.True(session == null);
+        Assert.True(window == null);
+        Assert.True(ReconnectionWindowShown());
     }
 
     [Fact]
@@ -244,7 +252,7 @@ public class PvPTests : EngineTest
         session.ChangeState(null);
         Engine.Step();
         Assert.True(window == null);
-        Assert.Contains(IWUIManager.Instance.GetComponentsInChildren<IWUIWindow>(), w => w.name == "ReconnectionWindow");
+        Assert.True(ReconnectionWindowShown());
     }
 
     [Fact]
@@ -284,6 +292,7 @@ public class PvPTests : EngineTest
 
         Engine.Run(1f);
         Assert.True(session == null);
+        Assert.False(ReconnectionWindowShown());
     }
 
     [Fact]
