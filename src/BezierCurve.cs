@@ -36,7 +36,7 @@ public class BezierCurve
         return Factorial(n) / (Factorial(i) * Factorial(n - i)) * Mathf.Pow(t, i) * Mathf.Pow(1 - t, n - i);
     }
 
-    private int Factorial(int number)
+    private float Factorial(int number)
     {
         return number >= 1 ? Factorial(number - 1) * number : 1;
     }

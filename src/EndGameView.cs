@@ -404,10 +404,8 @@ public class EndGameView : MonoBehaviour
 
     public void OnContinueEvent()
     {
-        UIControllerBase.runtime.OnProfileStatsPanelBackButtonClick();
-
-        // Every path ends on the same back action. When the ad shows, it runs immediately and
-        // again from whichever ad callback fires.
+        // Every path ends on the same back action, run once: when the ad shows, from whichever ad
+        // callback fires.
         if (InterstitialAllowedToBeShown())
         {
             SingletonGameObject<AdsManager>.Instance.ShowInterstitial(

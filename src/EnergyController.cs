@@ -123,7 +123,7 @@ public class EnergyController : SingletonGameObject<EnergyController>
     public void RestoreEnergyForAd()
     {
         EnergyData.LastEnergyRestoreForAdsDate = DateTime.UtcNow;
-        CurrentEnergy += 1;
+        CurrentEnergy = Math.Min(CurrentEnergy + 1, MaxEnergy);
         SaveEnergyData();
     }
 

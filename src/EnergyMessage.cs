@@ -32,6 +32,7 @@ public class EnergyMessage : UIModalMessage
     /// </summary>
     readonly Dictionary<Graphic, Color> m_initialButtonsGraphicsColors = new Dictionary<Graphic, Color>();
     private bool m_isEnergyFull;
+    private bool m_isRefilled;
 
     public static EnergyMessage Show()
     {
@@ -138,8 +139,9 @@ public class EnergyMessage : UIModalMessage
 
     public override void OnCloseButtonClick()
     {
-        // Raised on every close, including the close that follows OnFullRefreshButtonClick.
-        EventClosedWithoutRefill.SafeInvoke();
+        // Not raised on the close that follows a gold refill in OnFullRefreshButtonClick.
+        if (!m_isRefilled)
+            EventClosedWithoutRefill.SafeInvoke();
 
         EventClosed.SafeInvoke(this);
 
@@ -152,6 +154,7 @@ public class EnergyMessage : UIModalMessage
         if (GlobalDataKeeper.runtime.selectedProfile.goldCount >= EnergyController.FullRestoreCost)
         {
             SingletonGameObject<EnergyController>.Instance.FullyRestoreEnergy();
+            m_isRefilled = true;
         }
         else
         {

@@ -13,8 +13,9 @@ public class EnviromenGUIEffect : EnvironmentObject {
 
 	private UnityEngine.UI.Image image;
 
-	void Start()
+	protected override void Start()
 	{
+		base.Start();
 		StartCoroutine(PlayEffect());
 		if(animOffset == AnimateOffset.GUI )
 		{
@@ -44,8 +45,18 @@ public class EnviromenGUIEffect : EnvironmentObject {
 		StartCoroutine(PlayFlareEffect());
 	}
 
-	void Update()
+	protected override void Update()
 	{
+		base.Update();
+	}
+
+	void OnDestroy()
+	{
+		// The material copy made in Start is this image's own, so it goes with it.
+		if(image)
+		{
+			Destroy(image.material);
+		}
 	}
 
 	public override void PlaySingleAnimation ()

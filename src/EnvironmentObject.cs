@@ -24,7 +24,7 @@ public class EnvironmentObject : MonoBehaviour
 	public bool PlayRandomAnimation;
 	public Vector2 MaxMinAnimationSpeed = Vector2.zero;
 
-	void Start()
+	protected virtual void Start()
 	{
 		// Any value other than none means the texture offset is scrolled, so the renderer is
 		// needed.
@@ -48,7 +48,7 @@ public class EnvironmentObject : MonoBehaviour
 		}
 	}
 
-	void Update()
+	protected virtual void Update()
 	{
 		if(rend)
 		{

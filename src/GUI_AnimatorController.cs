@@ -57,7 +57,7 @@ public class GUI_AnimatorController : MonoBehaviour
 
         // Skips frames where the text only shows the value the running transition just wrote, so
         // the counter's own output never starts a new transition.
-        if (moneyText != null && m_previousCounterValue != newValue && m_previousCounterValue != m_currentTransitionValue)
+        if (moneyText != null && m_previousCounterValue != newValue && newValue != m_currentTransitionValue)
         {
             // Only one gain effect at a time; the reference becomes null once Destroy removes it
             // after one second.

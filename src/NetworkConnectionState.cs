@@ -13,6 +13,7 @@ public class NetworkConnectionState : INetworkSessionState, INetworkConnectionSt
     private NetworkSession networkSession;
     private MonoBehaviour coroutineHandler;
     private float retryConnectionTime = 5f;
+    private bool m_isRetrying;
 
     #region INetworkSessionState implementation
 
@@ -81,14 +82,18 @@ public class NetworkConnectionState : INetworkSessionState, INetworkConnectionSt
     }
 
     /// <summary>
-    /// Each disconnect starts another retry loop; nothing stops several from running at once.
+    /// A disconnect starts a retry loop unless one is already running.
     /// </summary>
-    private void OnDisconnectedEventHandler() => coroutineHandler.StartCoroutine(RetryConnectionCoroutine());
+    private void OnDisconnectedEventHandler()
+    {
+        if (!m_isRetrying) { coroutineHandler.StartCoroutine(RetryConnectionCoroutine()); }
+    }
 
     #region Coroutine
 
     private IEnumerator RetryConnectionCoroutine()
     {
+        m_isRetrying = true;
         var time = 0f;
 
         // Once connected, time is pushed to the limit so the loop exits on the next check instead
@@ -101,6 +106,7 @@ public class NetworkConnectionState : INetworkSessionState, INetworkConnectionSt
             yield return time;
         }
 
+        m_isRetrying = false;
         if (networkSession.NetworkManager.IsConnected) { networkSession.ToPreviousState(); }
         else { ConnectToNetwork(); }
     }

@@ -265,13 +265,13 @@ public class ParseManager : IWManager<ParseManager>, IDataStorageManager
                                                                                 Action<string> onFail)
     {
         var callTask =
-            ParseCloud.CallFunctionAsync<IDictionary<string, object>>(actionName, parameters);
+            ParseCloud.CallFunctionAsync<ParseObject>(actionName, parameters);
 
         while (!callTask.IsCompleted)
             yield return null;
 
         if (callTask.Exception == null)
-            onSuccess.SafeInvoke((IDictionary<string, object>)callTask.Result);
+            onSuccess.SafeInvoke(ConvertToDictionary(callTask.Result));
         else
             onFail.SafeInvoke(GetExceptionInfo(callTask.Exception));
     }
@@ -337,9 +337,9 @@ public class ParseManager : IWManager<ParseManager>, IDataStorageManager
     }
 
     /// <summary>
-    /// Each byte[] value is first uploaded as its own ParseFile named "data". The caller's
-    /// dictionary is changed in place to hold the file, so the caller sees that change after the
-    /// call.
+    /// Each byte[] value is first uploaded as its own ParseFile named "data"; a failed upload ends
+    /// the save with its error. The caller's dictionary is changed in place to hold the file, so the
+    /// caller sees that change after the call.
     /// </summary>
     private IEnumerator SaveObjectCoroutine(IDictionary<string, object> targetObject, string tableName,
                                             Action<IDictionary<string, object>, string> onComplete)
@@ -355,6 +355,13 @@ public class ParseManager : IWManager<ParseManager>, IDataStorageManager
 
                 while (!saveFileTask.IsCompleted)
                     yield return null;
+
+                if (saveFileTask.Exception != null)
+                {
+                    if (onComplete != null)
+                        onComplete(null, GetExceptionInfo(saveFileTask.Exception));
+                    yield break;
+                }
 
                 targetObject[key] = file;
             }

@@ -111,10 +111,13 @@ public class PauseView : MonoBehaviour
 
     public void ToggleView()
     {
+        // Hide plays the click itself.
         if(IsShown)
             Hide();
-        else Show();
-
-        AudioControllerWrapper.runtime.PlaySound("UIButtonClick");
+        else
+        {
+            Show();
+            AudioControllerWrapper.runtime.PlaySound("UIButtonClick");
+        }
     }
 }

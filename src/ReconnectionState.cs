@@ -104,8 +104,8 @@ public class ReconnectionState : INetworkSessionState, IBattleProcessState
     }
 
     /// <summary>
-    /// Gives 30 seconds in total and retries Connect every 2 seconds, raising OnSessionUpdate every
-    /// frame so the UI can show RemainingReconnectionTime.
+    /// Gives 30 seconds in total and, while disconnected, retries Connect every 2 seconds, raising
+    /// OnSessionUpdate every frame so the UI can show RemainingReconnectionTime.
     /// </summary>
     private IEnumerator RetryConnectionCoroutine()
     {
@@ -118,7 +118,7 @@ public class ReconnectionState : INetworkSessionState, IBattleProcessState
             RemainingReconnectionTime -= Time.deltaTime;
             timeToReconnectionAttempt -= Time.deltaTime;
 
-            if (timeToReconnectionAttempt <= 0f)
+            if (timeToReconnectionAttempt <= 0f && !networkSession.NetworkManager.IsConnected)
             {
                 ConnectToNetwork();
                 timeToReconnectionAttempt = 2f;

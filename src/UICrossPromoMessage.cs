@@ -42,7 +42,7 @@ public class UICrossPromoMessage : UIModalMessage
 
 	public void OnPlayNowButtonClick()
 	{
-		Application.OpenURL(m_googlePlayLink);
+		Application.OpenURL(Application.platform == RuntimePlatform.IPhonePlayer ? m_appStoreLink : m_googlePlayLink);
 
 		EventPlayNowButtonClicked.SafeInvoke(this);
 		OnCloseButtonClick();

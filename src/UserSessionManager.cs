@@ -119,8 +119,8 @@ public class UserSessionManager : IWManager<UserSessionManager>, IUserSessionMan
     }
 
     /// <summary>
-    /// Any lookup error, not only "not found", leads to creating a fresh profile rather than
-    /// reporting failure.
+    /// A fresh profile is created only when no profile row is found; any other lookup error is
+    /// passed on with a null profile.
     /// </summary>
     public void LoadProfile(string userid,Action<UserProfile, string> onProfileLoaded)
     {
@@ -128,9 +128,14 @@ public class UserSessionManager : IWManager<UserSessionManager>, IUserSessionMan
 
         IWService<DataStorageService, IDataStorageManager>.Instance.Manager.GetObjectWithFilter(ProfileTableName, profileObjectFilter, (profileObject, error) =>
         {
-            if (error != null)
+            if (error == "Object not found.")
             {
                 CreateProfile(onProfileLoaded);
+                return;
+            }
+            if (error != null)
+            {
+                onProfileLoaded?.Invoke(null, error);
                 return;
             }
                
@@ -252,6 +257,14 @@ public class UserSessionManager : IWManager<UserSessionManager>, IUserSessionMan
         m_profileDBPath = string.Empty;
         m_profileDBObjectToReadDBFileTo = null;
 
+        // The file is read, so a save requested from here on waits for an upload of its own, and
+        // this upload answers only the callbacks queued so far.
+        var onCompletedCallbacks = m_savingUserProgressOnCompleteCallbacks;
+        var onFailedCallbacks = m_savingUserProgressOnFailedCallbacks;
+        m_savingUserProgressOnCompleteCallbacks = new List<Action>();
+        m_savingUserProgressOnFailedCallbacks = new List<Action<string>>();
+        m_savingUserProgressTriggered = false;
+
 
         var profileDBObjectData = profileDBObject.Serialize();
 
@@ -284,7 +297,7 @@ public class UserSessionManager : IWManager<UserSessionManager>, IUserSessionMan
             {
                 if (savingError != null)
                 {
-                    foreach (var onSavingFailed in m_savingUserProgressOnFailedCallbacks)
+                    foreach (var onSavingFailed in onFailedCallbacks)
                     {
                         onSavingFailed.SafeInvoke(savingError);
                     }
@@ -324,17 +337,11 @@ public class UserSessionManager : IWManager<UserSessionManager>, IUserSessionMan
 
                     // Completion callbacks run right away and do not wait for the PvP save to
                     // finish.
-                    foreach (var onSavingCompleted in m_savingUserProgressOnCompleteCallbacks)
+                    foreach (var onSavingCompleted in onCompletedCallbacks)
                     {
                         onSavingCompleted.SafeInvoke();
                     }
                 }
-
-                // Runs on both success and failure, so the next SaveUserProgress call starts a new
-                // delayed upload.
-                m_savingUserProgressOnCompleteCallbacks.Clear();
-                m_savingUserProgressOnFailedCallbacks.Clear();
-                m_savingUserProgressTriggered = false;
             });
         });
     }

@@ -49,10 +49,9 @@ namespace Parse
             return result;
         }
 
-        /// <summary>{facebookId} → the latest ProfileDBs row saved with that facebookId, as a plain
-        /// dictionary: its fields, objectId, createdAt and updatedAt (DateTime), files as their bytes
-        /// (so "dbFile" is a byte[]). Fails when there is no such row.</summary>
-        private static Dictionary<string, object> GetUserProgressByFacebookId(Dictionary<string, object> p)
+        /// <summary>{facebookId} → the latest ProfileDBs row saved with that facebookId, as a stored
+        /// object, with files as their bytes (so "dbFile" is a byte[]). Fails when there is no such row.</summary>
+        private static ParseObject GetUserProgressByFacebookId(Dictionary<string, object> p)
         {
             string facebookId = Parameter(p, "facebookId");
             if (string.IsNullOrEmpty(facebookId))
@@ -68,12 +67,12 @@ namespace Parse
             if (latest == null)
                 throw new Exception("No progress saved for facebookId " + facebookId + ".");
 
-            var result = new Dictionary<string, object>();
-            foreach (var pair in latest)
+            ParseObject result = ToParseObject("ProfileDBs", latest, null);
+            foreach (var pair in new List<KeyValuePair<string, object>>(result))
             {
-                object value = Decode(pair.Value, false);
-                var file = value as ParseFile;
-                result[pair.Key] = file != null ? ReadFile(file.Name) : value;
+                var file = pair.Value as ParseFile;
+                if (file != null)
+                    result.Set(pair.Key, ReadFile(file.Name));
             }
             return result;
         }

@@ -150,6 +150,10 @@ public class FrameworkTests : EngineTest
         Assert.True(Printed("OpenURL https://play.google.com/"));
         Assert.Same(crossPromo, clicked);
         Assert.True(crossPromo == null);
+        Environment.SetEnvironmentVariable("GAME_PLATFORM", "IPhonePlayer");
+        Add<UICrossPromoMessage>().OnPlayNowButtonClick();
+        Environment.SetEnvironmentVariable("GAME_PLATFORM", null);
+        Assert.True(Printed("OpenURL https://apps.apple.com/"));
 
         Add<UIController>();
         bool back = false;

@@ -325,8 +325,10 @@ public class MetaTests : EngineTest
         Assert.Equal("200/500", counter.moneyText.text);
 
         counter.moneyText.text = "150/500";
+        Engine.Run(0.5f);
+        counter.moneyText.text = "300/500";
         Engine.Run(1.2f);
-        Assert.Equal("150/500", counter.moneyText.text);
+        Assert.Equal("300/500", counter.moneyText.text);
         Assert.Equal(0, counter.transform.Cast<Transform>().Count(t => t.name == "GUI_Money_Effect(Clone)"));
     }
 }

@@ -181,6 +181,8 @@ public class RewardsTests : EngineTest
     [Fact]
     public void PvPCreditsTournamentAwardsAndShowsInterstitialAfterFourWinsOncePerFourMinutes()
     {
+        bool previousScreenClosed = false;
+        UIControllerBase.runtime.AddBackButtonCallback(() => previousScreenClosed = true);
         gameplay.isPvP = true;
         gameplay.CurrentGameMode = GameplayController.GameMode.BotDuel;
         Fight(true);
@@ -202,5 +204,7 @@ public class RewardsTests : EngineTest
         Fight(false);
         Screen.OnContinueEvent();
         Assert.Single(Engine.Output, line => line.Contains("Ad: interstitial played"));
+        // Each continue, with the ad or without, goes back from the result screen only.
+        Assert.False(previousScreenClosed);
     }
 }

@@ -116,9 +116,12 @@ public class StorageTests : EngineTest
         Assert.Equal(false, pvpData["isPremiumAccount"]);
         Assert.Equal("{\"Sword\":\"Sword01\",\"Shield\":\"Shield01\",\"Helmet\":\"Helmet01\"}", pvpData["equipment"]);
 
-        Session.SaveUserProgress(() => completed++, null);
+        // A save requested as an upload finishes gets an upload of its own.
+        Session.SaveUserProgress(() => { completed++; Session.SaveUserProgress(() => completed++, null); }, null);
         Engine.Run(6f);
         Assert.Equal(3, completed);
+        Engine.Run(6f);
+        Assert.Equal(4, completed);
         Assert.Equal(profileDB["uid"], Rows("ProfileDBs").Single()["uid"]);
         Assert.Equal(pvpData["uid"], Rows("UserPvPData").Single()["uid"]);
     }
