@@ -45,11 +45,6 @@ public class EnviromenGUIEffect : EnvironmentObject {
 		StartCoroutine(PlayFlareEffect());
 	}
 
-	protected override void Update()
-	{
-		base.Update();
-	}
-
 	void OnDestroy()
 	{
 		// The material copy made in Start is this image's own, so it goes with it.
