@@ -63,12 +63,12 @@ public class ChangeNamePanel : UIModalMessage
         {
             m_confirmButton.interactable = isInteractable;
 
-            var graphs = m_confirmButton.GetComponentsInChildren<MaskableGraphic>();
-            foreach (var graph in graphs)
+            var graphics = m_confirmButton.GetComponentsInChildren<MaskableGraphic>();
+            foreach (var graphic in graphics)
             {
-                if( m_confirmButtonBackgroundImage == graph )    //Special case for background for now
+                if( m_confirmButtonBackgroundImage == graphic )    //Special case for background for now
                     m_confirmButtonBackgroundImage.enabled = isInteractable;
-                else graph.color = isInteractable? Color.white : Color.gray;
+                else graphic.color = isInteractable? Color.white : Color.gray;
             }
         }
     }

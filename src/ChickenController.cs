@@ -91,25 +91,25 @@ public class ChickenController : MonoBehaviour
                 chickenScene = null;
                 m_chickenSpawned = false;
                     
-                int outcomeWeight = RandomExtensions.GetRandomElementWeighted(new Dictionary<int, int>
+                int outcome = RandomExtensions.GetRandomElementWeighted(new Dictionary<int, int>
                 {
                     {0, m_silverOutcomeWeight},
                     {1, m_goldOutcomeWeight}
                 });
 
                 GameObject currencyEffect;
-                int weightOutcome;
-                if (outcomeWeight == 0)
+                int rewardAmount;
+                if (outcome == 0)
                 {
                     currencyEffect = DeathChickenEffect_Silver;
-                    weightOutcome = GetRandomizedOutcome(m_silverOutcomeRange);
-                    GlobalDataKeeper.runtime.selectedProfile.silverCount += weightOutcome;
+                    rewardAmount = GetRandomizedOutcome(m_silverOutcomeRange);
+                    GlobalDataKeeper.runtime.selectedProfile.silverCount += rewardAmount;
                 }
                 else
                 {
                     currencyEffect = DeathChickenEffect_Gold;
-                    weightOutcome = GetRandomizedOutcome(m_goldOutcomeRange);
-                    GlobalDataKeeper.runtime.selectedProfile.goldCount += weightOutcome;
+                    rewardAmount = GetRandomizedOutcome(m_goldOutcomeRange);
+                    GlobalDataKeeper.runtime.selectedProfile.goldCount += rewardAmount;
                 }
 
                 //Effect
@@ -119,7 +119,7 @@ public class ChickenController : MonoBehaviour
 
                 //UI message
                 GameObject message = Instantiate(TextMessageEffect, hit.transform.position, Quaternion.identity) as GameObject;
-                message.GetComponent<WorlSpaceTextMessage>().SetText(weightOutcome.ToString());
+                message.GetComponent<WorlSpaceTextMessage>().SetText(rewardAmount.ToString());
                 Destroy(message, 2f);
                     
                 //Save chicken

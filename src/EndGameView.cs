@@ -447,11 +447,11 @@ public class EndGameView : MonoBehaviour
         // The player must have more than three arena wins, so four or more.
         bool numberOfWinsIsValid = numberOfWins > 3;
 
-        bool isNetworkRechable = Application.internetReachability != NetworkReachability.NotReachable;
+        bool isNetworkReachable = Application.internetReachability != NetworkReachability.NotReachable;
 
         bool isPremiumAccount = SingletonGameObject<PremiumAccountController>.Instance.IsPremiumAccount;
 
-        bool ITBHasTimeToCacheVideo = SingletonGameObject<AdsManager>.Instance.AreAdsReadyToBeShown(AdsManager.AdType.SkippableVideo);
+        bool isSkippableVideoReady = SingletonGameObject<AdsManager>.Instance.AreAdsReadyToBeShown(AdsManager.AdType.SkippableVideo);
 
         // Only PvP qualifies. A PvP win qualifies only if the extra-reward button was not offered,
         // so one ad offer per screen.
@@ -460,7 +460,7 @@ public class EndGameView : MonoBehaviour
         #endregion
 
         // All conditions must hold. Premium accounts never see these videos.
-        return gameModeIsValid && delayedFromPreviousShowingIsOver && numberOfWinsIsValid && !isPremiumAccount && isNetworkRechable && ITBHasTimeToCacheVideo;
+        return gameModeIsValid && delayedFromPreviousShowingIsOver && numberOfWinsIsValid && !isPremiumAccount && isNetworkReachable && isSkippableVideoReady;
     }
 
     private bool InterstitialAllowedToBeShown()
@@ -482,11 +482,11 @@ public class EndGameView : MonoBehaviour
         int numberOfWins = StatisticsController.Instance.StatisticsData.ArenaWinsCount;
         bool numberOfWinsIsValid = numberOfWins > 3;
 
-        bool isNetworkRechable = Application.internetReachability != NetworkReachability.NotReachable;
+        bool isNetworkReachable = Application.internetReachability != NetworkReachability.NotReachable;
 
         bool isPremiumAccount = SingletonGameObject<PremiumAccountController>.Instance.IsPremiumAccount;
 
-        bool ITBHasTimeToCacheInterstitial = SingletonGameObject<AdsManager>.Instance.AreAdsReadyToBeShown(AdsManager.AdType.Interstitial);
+        bool isInterstitialReady = SingletonGameObject<AdsManager>.Instance.AreAdsReadyToBeShown(AdsManager.AdType.Interstitial);
 
         bool gameModeIsValid = GameplayController.runtime.isPvP && (!GameplayController.runtime.isWin || (GameplayController.runtime.isWin && !m_increaseProfitButtonWasShown));
 
@@ -494,7 +494,7 @@ public class EndGameView : MonoBehaviour
 
         // Same rules as the skippable video, but with a 4-minute cooldown and interstitial
         // readiness.
-        return gameModeIsValid && delayedFromPreviousShowingIsOver && numberOfWinsIsValid && !isPremiumAccount && isNetworkRechable && ITBHasTimeToCacheInterstitial;
+        return gameModeIsValid && delayedFromPreviousShowingIsOver && numberOfWinsIsValid && !isPremiumAccount && isNetworkReachable && isInterstitialReady;
     }
 
     public void OnBuyPremiumButtonClick()

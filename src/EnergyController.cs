@@ -71,12 +71,12 @@ public class EnergyController : SingletonGameObject<EnergyController>
     {
         // Grants at most one point per frame. The date moves forward by exactly one period, not to
         // now, so leftover time is kept and a long absence is paid back over consecutive frames.
-        DateTime lastEnergyRestoreDate = EnergyData.LastEnergyRestoreDate.AddSeconds(EnergyRestorePeriod);
+        DateTime nextEnergyRestoreDate = EnergyData.LastEnergyRestoreDate.AddSeconds(EnergyRestorePeriod);
 
-        if (EnergyData.CurrentEnergy < MaxEnergy && lastEnergyRestoreDate < DateTime.UtcNow)
+        if (EnergyData.CurrentEnergy < MaxEnergy && nextEnergyRestoreDate < DateTime.UtcNow)
         {
             CurrentEnergy += 1;
-            EnergyData.LastEnergyRestoreDate = lastEnergyRestoreDate;
+            EnergyData.LastEnergyRestoreDate = nextEnergyRestoreDate;
             UpdateEnergyLabel();
             SaveEnergyData();
         }

@@ -51,15 +51,15 @@ public class EnergyMessage : UIModalMessage
 
         // The gold button is disabled for lack of gold only when no profile stats panel exists.
         // Otherwise it stays active and a click opens the money shop.
-        bool isAllTooltipsVisible = GlobalDataKeeper.runtime.selectedProfile.goldCount < EnergyController.FullRestoreCost && UIProfileStatsController.runtime == null;
-        bool goButtonIsNotInteractable = m_isEnergyFull || isAllTooltipsVisible;
-        m_restoreForGoldButton.interactable = !goButtonIsNotInteractable;
+        bool isGoldLackingAndNoShop = GlobalDataKeeper.runtime.selectedProfile.goldCount < EnergyController.FullRestoreCost && UIProfileStatsController.runtime == null;
+        bool goldButtonIsNotInteractable = m_isEnergyFull || isGoldLackingAndNoShop;
+        m_restoreForGoldButton.interactable = !goldButtonIsNotInteractable;
         Graphic[] graphics = m_restoreForGoldButton.GetComponentsInChildren<Graphic>(true);
         foreach (var graphic in graphics)
         {
             m_initialButtonsGraphicsColors.Add(graphic, graphic.color);
             // The color is stored before being overwritten, so the lookup returns the original.
-            graphic.color = goButtonIsNotInteractable ? Color.gray : m_initialButtonsGraphicsColors[graphic];
+            graphic.color = goldButtonIsNotInteractable ? Color.gray : m_initialButtonsGraphicsColors[graphic];
         }
 
         m_restoreForFreeButton.interactable = !m_isEnergyFull;
@@ -103,23 +103,23 @@ public class EnergyMessage : UIModalMessage
         m_restoreForFreeButtonLabel.text = "ButtonFreeEnergy".Localize();
 
         var energyIsFull = SingletonGameObject<EnergyController>.Instance.CurrentEnergy >= EnergyController.MaxEnergy || SingletonGameObject<PremiumAccountController>.Instance.IsPremiumAccount;
-        bool isAllTooltipsVisible = GlobalDataKeeper.runtime.selectedProfile.goldCount < EnergyController.FullRestoreCost && UIProfileStatsController.runtime == null;
+        bool isGoldLackingAndNoShop = GlobalDataKeeper.runtime.selectedProfile.goldCount < EnergyController.FullRestoreCost && UIProfileStatsController.runtime == null;
         // Buttons are only rebuilt when fullness changes, not every frame.
         if (m_isEnergyFull != energyIsFull)
         {
             m_isEnergyFull = energyIsFull;
-            bool goButtonIsNotInteractable = m_isEnergyFull || isAllTooltipsVisible;
+            bool goldButtonIsNotInteractable = m_isEnergyFull || isGoldLackingAndNoShop;
 
             m_restoringInTimerDummy.SetActive(!m_isEnergyFull);
 
-            m_restoreForGoldButton.interactable = !goButtonIsNotInteractable;
+            m_restoreForGoldButton.interactable = !goldButtonIsNotInteractable;
             Graphic[] graphics = m_restoreForGoldButton.GetComponentsInChildren<Graphic>(true);
             foreach (var graphic in graphics)
             {
                 // Graphics added to the gold button after Awake have no stored color and are left
                 // as they are.
                 if(m_initialButtonsGraphicsColors.ContainsKey(graphic))
-                    graphic.color = goButtonIsNotInteractable ? Color.gray : m_initialButtonsGraphicsColors[graphic];
+                    graphic.color = goldButtonIsNotInteractable ? Color.gray : m_initialButtonsGraphicsColors[graphic];
             }
 
             m_restoreForFreeButton.interactable = !m_isEnergyFull;

@@ -27,12 +27,10 @@ public class EnviromenGUIEffect : EnvironmentObject {
 				image = GetComponent<UnityEngine.UI.Image>();
 				if(image)
 				{
-					var emptyMat = image.material;
 					// Each image gets its own material copy so the tint alpha set in
 					// PlayFlareEffect does not change every other image sharing the original
 					// material.
-					var newMat = (Material)Instantiate(emptyMat);
-					image.material = newMat;
+					image.material = Instantiate(image.material);
 				}
 
 			}
@@ -86,25 +84,22 @@ public class EnviromenGUIEffect : EnvironmentObject {
 				CurrentRectX = Rect.localPosition.x;
 				// Fade factor from the distance to the start point, e.g. start -200 and current
 				// -50 gives 1 - 0.25 = 0.75.
-				float prm = 1 - Mathf.Abs(CurrentRectX / StartRectX); 
-				prm = Mathf.Clamp01(prm); 
-				Vector3 newRect = new Vector3(CurrentRectX + Time.deltaTime*OffsetSpeed , 0 , 0);
+				float fadeFactor = 1 - Mathf.Abs(CurrentRectX / StartRectX); 
+				fadeFactor = Mathf.Clamp01(fadeFactor); 
+				Vector3 newPosition = new Vector3(CurrentRectX + Time.deltaTime*OffsetSpeed , 0 , 0);
 				if(MinMaxHeight != Vector2.zero)
 				{
-					Vector2 newSize = Vector2.zero;
 					// Sine easing of the factor: 0.75 gives sin(0.375π), about 0.92 of
 					// MinMaxHeight.
-					newSize = Vector2.Lerp(newSize , MinMaxHeight , Mathf.Sin(Mathf.PI * prm * 0.5f));
+					Vector2 newSize = Vector2.Lerp(Vector2.zero , MinMaxHeight , Mathf.Sin(Mathf.PI * fadeFactor * 0.5f));
 					Rect.sizeDelta = newSize;
 				}
 
-				Rect.localPosition = newRect;
+				Rect.localPosition = newPosition;
 				if(image)
 				{
 					Color col = image.material.GetColor("_TintColor");
-					float alpha = col.a;
-					alpha = maxAlpha * prm;
-					col.a = alpha;
+					col.a = maxAlpha * fadeFactor;
 					image.material.SetColor("_TintColor" , col);
 				}
 				yield return null;

@@ -20,8 +20,8 @@ public class EnvironmentObject_FenceTrigger : MonoBehaviour {
 	void OnTriggerEnter(Collider other) {
 	    // Looks up through the parents as well, because the collider may sit on a child of the
 	    // fighter.
-	    var tmp = other.transform.gameObject.GetComponentsInParent(typeof(Fighter));
-	    if (tmp.Length > 0)
+	    var fighters = other.transform.gameObject.GetComponentsInParent(typeof(Fighter));
+	    if (fighters.Length > 0)
 	    {
 	        CrashFence();
             // Removing this component stops a second crash and the Home key test from firing
@@ -32,12 +32,12 @@ public class EnvironmentObject_FenceTrigger : MonoBehaviour {
 
     private void CrashFence()
     {
-        foreach (Rigidbody col in m_FencesRigidbodys)
+        foreach (Rigidbody fenceBody in m_FencesRigidbodys)
         {
             // Turns physics on so the fence pieces react to the force.
-            col.isKinematic = false; // включаем физику для живых объектов
+            fenceBody.isKinematic = false; // включаем физику для живых объектов
             // Random impulse from the force point with radius 10 and no upward modifier.
-            col.AddExplosionForce(Random.Range(m_MinMaxHitForce.x, m_MinMaxHitForce.y),
+            fenceBody.AddExplosionForce(Random.Range(m_MinMaxHitForce.x, m_MinMaxHitForce.y),
                 m_forcePoint.position, 10, 0, ForceMode.Impulse);
         }
         AudioControllerWrapper.runtime.PlaySound("FenceWrecked");

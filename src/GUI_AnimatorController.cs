@@ -93,8 +93,8 @@ public class GUI_AnimatorController : MonoBehaviour
         if (moneyText.text.Contains("/"))
         {
             // For text like "120/500" only the part before the slash is parsed.
-            var index = moneyText.text.Substring(0, moneyText.text.IndexOf("/"));
-            return int.Parse(index);
+            var valueText = moneyText.text.Substring(0, moneyText.text.IndexOf("/"));
+            return int.Parse(valueText);
         }
         else
         {

@@ -83,7 +83,7 @@ public class GUI_TutorialController : MonoBehaviour
         }
 
         // Order matches BaseReadyValues: index 0 kick, 1 fast, 2 power.
-        RageTimer[] rageTimer = new[]
+        RageTimer[] rageTimers = new[]
         {
             AttackKick.gameObject.GetComponent<RageTimer>(),
             AttackFast.gameObject.GetComponent<RageTimer>(),
@@ -95,13 +95,13 @@ public class GUI_TutorialController : MonoBehaviour
             if (tutorialValues)
             {
                 // save start ready values, change to 1s
-                BaseReadyValues[i] = rageTimer[i].CooldownTime;
-                rageTimer[i].CooldownTime = 1f;
+                BaseReadyValues[i] = rageTimers[i].CooldownTime;
+                rageTimers[i].CooldownTime = 1f;
             }
             else
             {
                 // set back                
-                rageTimer[i].CooldownTime = BaseReadyValues[i];
+                rageTimers[i].CooldownTime = BaseReadyValues[i];
             }
         }
     }
@@ -264,7 +264,7 @@ public class GUI_TutorialController : MonoBehaviour
     /// A nonzero pressTime eases the finger toward the target each frame; a zero pressTime (combos)
     /// makes a linear move over m_comboTransitionTime that returns true when it finishes.
     /// </summary>
-    private bool FingerController(RectTransform target, bool flag, AbilityButton abiltyButton,
+    private bool FingerController(RectTransform target, bool pressLoopStarted, AbilityButton abilityButton,
         float pressTime, float waitTime)
     {
         if (pressTime != 0 && FingerRect.gameObject.activeSelf)
@@ -289,21 +289,21 @@ public class GUI_TutorialController : MonoBehaviour
                 return true;
             }
         }
-        if (!flag)
+        if (!pressLoopStarted)
         {
             // During the block stage the press loop waits for m_needToStartBlockCoroutine, so it
             // does not restart while the player is blocking.
-            if (abiltyButton != AbilityButton.Block || m_needToStartBlockCoroutine)
+            if (abilityButton != AbilityButton.Block || m_needToStartBlockCoroutine)
             {
                 // The press animation starts only once the finger is within 1 unit of the button.
                 if (Vector3.Distance(FingerRect.position, target.position) < 1)
                 {
-                    flag = true;
-                    StartCoroutine(PressButtonLoop(target.gameObject.GetComponent<Animator>(), abiltyButton, pressTime, waitTime));
+                    pressLoopStarted = true;
+                    StartCoroutine(PressButtonLoop(target.gameObject.GetComponent<Animator>(), abilityButton, pressTime, waitTime));
                 }
             }            
         }
-        return flag;
+        return pressLoopStarted;
     }
 
     /// <summary>
@@ -483,10 +483,10 @@ public class GUI_TutorialController : MonoBehaviour
         {
             // Buttons with a RageTimer toggle their colored image, while the base attack has none
             // and is hidden by making its Image fully transparent.
-            var attackButton = button.gameObject.GetComponent<RageTimer>();
-            if (attackButton != null)
+            var rageTimer = button.gameObject.GetComponent<RageTimer>();
+            if (rageTimer != null)
             {
-                attackButton.EnableColoredImage(enabled);
+                rageTimer.EnableColoredImage(enabled);
             }
             else if (button == AttackBase)
             {
@@ -504,10 +504,10 @@ public class GUI_TutorialController : MonoBehaviour
                 uibutton.interactable = enabled;
             }
 
-            var eventButton = button.GetComponent<UnityEngine.EventSystems.EventTrigger>();
-            if (eventButton != null)
+            var eventTrigger = button.GetComponent<UnityEngine.EventSystems.EventTrigger>();
+            if (eventTrigger != null)
             {
-                eventButton.enabled = enabled;
+                eventTrigger.enabled = enabled;
             }
         }
     }
@@ -592,9 +592,9 @@ public class GUI_TutorialController : MonoBehaviour
     /// For the block button the demo also drives the real BlockBegan and BlockEnded calls so the
     /// block takes effect, not just the animation.
     /// </summary>
-    private IEnumerator PressButtonLoop(Animator animatror, AbilityButton button, float pressTime, float waitTime)
+    private IEnumerator PressButtonLoop(Animator animator, AbilityButton button, float pressTime, float waitTime)
     {
-        animatror.SetTrigger("Pressed");
+        animator.SetTrigger("Pressed");
 
         if (button == AbilityButton.Block)
         {
@@ -603,7 +603,7 @@ public class GUI_TutorialController : MonoBehaviour
 
         yield return new WaitForSeconds(pressTime);
 
-        animatror.SetTrigger("Normal");
+        animator.SetTrigger("Normal");
         
         if (button == AbilityButton.Block)
         {

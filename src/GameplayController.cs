@@ -112,17 +112,17 @@ public class GameplayController : MonoBehaviour
         if (isFirstVictory ? !currentLevel.giveWinPrizes : !currentLevel.giveSecWinPrizes)
             return;
 
-        float tier = SingletonGameObject<PremiumAccountController>.Instance.IsPremiumAccount ? 1.3f : 1f;
+        float premiumMultiplier = SingletonGameObject<PremiumAccountController>.Instance.IsPremiumAccount ? 1.3f : 1f;
         PlayerProfile profile = GlobalDataKeeper.runtime.selectedProfile;
         foreach (Prize prize in isFirstVictory ? currentLevel.winPrizes : currentLevel.secondWinPrizes)
         {
             BaseItem item = GlobalDataKeeper.runtime.items.FirstOrDefault(i => i.id == prize.itemId);
             if (prize.itemId.Contains("medals"))
-                profile.medalsCount += (int)Mathf.Round(prize.count * tier);
+                profile.medalsCount += (int)Mathf.Round(prize.count * premiumMultiplier);
             else if (item != null && item.isSilver)
-                profile.silverCount += (int)Mathf.Round(prize.count * item.currAmount * tier);
+                profile.silverCount += (int)Mathf.Round(prize.count * item.currAmount * premiumMultiplier);
             else if (item != null && item.isGold)
-                profile.goldCount += (int)Mathf.Round(prize.count * item.currAmount * tier);
+                profile.goldCount += (int)Mathf.Round(prize.count * item.currAmount * premiumMultiplier);
         }
     }
 

@@ -46,18 +46,18 @@ public class LifeBarView : MonoBehaviour
     /// Non-positive input empties the bar; input above the maximum is clamped to full. Example: 30
     /// of 120 gives 0.25.
     /// </summary>
-    public void SetHealth(float val)
+    public void SetHealth(float health)
     {
-        float health = 0;
-        if (val > 0)
+        float fraction = 0;
+        if (health > 0)
         {
-            health = val / MaxHealth;
+            fraction = health / MaxHealth;
         }
 
-        if (health <= 0)
-            health = 0;
+        if (fraction <= 0)
+            fraction = 0;
 
-        SetLifeBarValue(health);
+        SetLifeBarValue(fraction);
         DamageEffect(lifeBar);
     }
     

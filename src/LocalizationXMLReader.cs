@@ -27,11 +27,11 @@ public static class LocalizationXMLReader
 
         Dictionary<string, string> dict = new Dictionary<string, string>();
 
-        XmlNodeList textSetters = doc.GetElementsByTagName("language");
+        XmlNodeList languageNodes = doc.GetElementsByTagName("language");
 
-        foreach (XmlNode setter in textSetters)
+        foreach (XmlNode languageNode in languageNodes)
         {
-            foreach (XmlNode item in setter.ChildNodes)
+            foreach (XmlNode item in languageNode.ChildNodes)
             {
                 string code = null;
                 try
@@ -83,11 +83,11 @@ public static class LocalizationXMLReader
             doc.Load(reader);
         }
 
-        XmlNodeList semicircleAttributes = doc.GetElementsByTagName("language");
+        XmlNodeList languageNodes = doc.GetElementsByTagName("language");
 
-        foreach (XmlNode setter in semicircleAttributes)
+        foreach (XmlNode languageNode in languageNodes)
         {
-            languageList.Add(new LocalizationLanguage(setter.Attributes["name"].Value.Trim(), setter.Attributes["localizedName"].Value.Trim()));
+            languageList.Add(new LocalizationLanguage(languageNode.Attributes["name"].Value.Trim(), languageNode.Attributes["localizedName"].Value.Trim()));
         }
 
         return languageList;

@@ -37,13 +37,13 @@ public class ParseManager : IWManager<ParseManager>, IDataStorageManager
     /// Awake on an inactive object, so the component first sees the fields only once they are all
     /// set.
     /// </summary>
-    public void Init(string serverURL, string appId, string dotNetId)
+    public void Init(string serverURL, string appId, string dotNetKey)
     {
         gameObject.SetActive(false);
 
         var connectionBehaviour = gameObject.AddComponent<ParseInitializeBehaviour>();
         connectionBehaviour.applicationID = appId;
-        connectionBehaviour.dotnetKey = dotNetId;
+        connectionBehaviour.dotnetKey = dotNetKey;
         connectionBehaviour.serverURL = serverURL;
         
         gameObject.SetActive(true);
@@ -327,13 +327,13 @@ public class ParseManager : IWManager<ParseManager>, IDataStorageManager
     {
         var parseObject = ConvertToParseObject(targetObject, tableName);
 
-        var saveTask = parseObject.DeleteAsync();
+        var deleteTask = parseObject.DeleteAsync();
 
-        while (!saveTask.IsCompleted)
+        while (!deleteTask.IsCompleted)
             yield return null;
 
         if (onComplete != null)
-            onComplete(GetExceptionInfo(saveTask.Exception));
+            onComplete(GetExceptionInfo(deleteTask.Exception));
     }
 
     /// <summary>

@@ -62,7 +62,7 @@ public class ScreenEffectsController : MonoBehaviour {
 		SetEffectObject (ScreenDamageEffect, Color.clear, 0.25f, 0.75f);
 	}
 
-	private void SetEffectObject(GameObject obj, Color color, float mTimer, float lifeTime)
+	private void SetEffectObject(GameObject obj, Color color, float tintDuration, float lifeTime)
 	{
 		obj.SetActive (true);
 		var mat = obj.GetComponent<Renderer> ().material;
@@ -87,7 +87,7 @@ public class ScreenEffectsController : MonoBehaviour {
 			mat.SetColor ("_TintColor", clearTargetColor);
 		}
 
-		Timer = Time.time + mTimer;
+		Timer = Time.time + tintDuration;
 		
 		// Destroys this controller itself, so each one plays a single effect.
 		Destroy (gameObject, lifeTime);

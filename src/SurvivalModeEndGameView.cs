@@ -31,13 +31,13 @@ public class SurvivalModeEndGameView : MonoBehaviour
     {
         // Inactive children are included so the hidden background can be found and shown again;
         // other graphics are only greyed.
-        var graphs = m_continueForAdButton.GetComponentsInChildren<Graphic>(true);
-        foreach (var graph in graphs)
+        var graphics = m_continueForAdButton.GetComponentsInChildren<Graphic>(true);
+        foreach (var graphic in graphics)
         {
-            if( graph == m_continueForAdButtonBackground )    //Special case for background for now
-                graph.gameObject.SetActive( isEnabled );
+            if( graphic == m_continueForAdButtonBackground )    //Special case for background for now
+                graphic.gameObject.SetActive( isEnabled );
             else 
-                graph.color = isEnabled? Color.white : Color.gray;
+                graphic.color = isEnabled? Color.white : Color.gray;
         }
     }
 

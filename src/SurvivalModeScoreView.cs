@@ -65,18 +65,18 @@ public class SurvivalModeScoreView : MonoBehaviour
     /// Linear count on scaled time, e.g. 10 to 20 over 0.5 s shows 15 at 0.25 s; the loop may end
     /// short, so the exact target is written after it.
     /// </summary>
-    IEnumerator ChangeCounterContinously (Text counter, string textValue, int startCount, int targetCount, float length)
+    IEnumerator ChangeCounterContinously (Text counter, string format, int startCount, int targetCount, float length)
     {
         float finishTime = Time.time + length; 
         while (Time.time < finishTime)
         {
             int currentCount = (int)Mathf.Round( (targetCount-startCount)*(length - (finishTime - Time.time))/length);
 
-            counter.text = string.Format(textValue, startCount + currentCount);
+            counter.text = string.Format(format, startCount + currentCount);
 
             yield return null;
         }
         
-        counter.text = string.Format(textValue, targetCount);
+        counter.text = string.Format(format, targetCount);
     }
 }

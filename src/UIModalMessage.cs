@@ -10,9 +10,9 @@ public class UIModalMessage : UIPanelBase
 
 	public static UIModalMessage Show(string messagePrefabName)
 	{
-        UIModalMessage messageBox = Resources.Load<UIModalMessage>("Prefabs/UI/ModalMessages/" + messagePrefabName);
+        UIModalMessage messagePrefab = Resources.Load<UIModalMessage>("Prefabs/UI/ModalMessages/" + messagePrefabName);
 
-        return Instantiate(messageBox);
+        return Instantiate(messagePrefab);
 	}
 
 	protected virtual void Awake()
