@@ -32,7 +32,7 @@ public class BattleReadyState : IBattleReadyState
 
     public string GetDescription() => $"BattleReady - IsMeReady={IsMeReady}";
 
-    public int SessionType => NetworkSessionType.BETTLE_READY;
+    public int SessionType => NetworkSessionType.BATTLE_READY;
 
     #endregion
 

@@ -35,7 +35,7 @@ public class MatchmakingState : INetworkSessionState
 
     public string GetDescription() => $"Matchmaking - Players={networkSession.NetworkManager.GetClientsIdsInJoinedRoom().Count}";
 
-    public int SessionType => NetworkSessionType.MATIMG;
+    public int SessionType => NetworkSessionType.MATCHMAKING;
 
     #endregion
 

@@ -50,7 +50,7 @@ public class NetworkConnectionState : INetworkSessionState, INetworkConnectionSt
 
     public string GetDescription() => $"NetworkConnectionState - IsConnected={networkSession.NetworkManager.IsConnected}";
 
-    public int SessionType => 7;
+    public int SessionType => NetworkSessionType.BATTLE_FOUND;
 
     #endregion
 

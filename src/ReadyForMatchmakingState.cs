@@ -33,7 +33,7 @@ public class ReadyForMatchmakingState : INetworkSessionState
         return "ReadyForMatchmaking";
     }
 
-    public int SessionType => 1;
+    public int SessionType => NetworkSessionType.IDLE;
 
     #endregion
 }

@@ -31,7 +31,7 @@ public class ReconnectionState : INetworkSessionState, IBattleProcessState
 
     public bool IsReconnection => m_isReconnecting;
 
-    public int SessionType => 8;
+    public int SessionType => (int)global::SessionType.TournamentBattle;
 
     public void BeginState(NetworkSession networkSession)
     {

@@ -87,7 +87,7 @@ public class UIProfileStatsController : MonoBehaviour
         }
         else
         {
-            energyText.text = EnergyController.Instance.CurrentEnergy.ToString() + "/" + 7;
+            energyText.text = EnergyController.Instance.CurrentEnergy.ToString() + "/" + EnergyController.MaxEnergy;
         }
         realText.text = GlobalDataKeeper.runtime.selectedProfile.realCount.ToString();
 
@@ -135,7 +135,7 @@ public class UIProfileStatsController : MonoBehaviour
 	
 	public void SetEnergy(int energy)
 	{
-		energyText.text = energy.ToString()+ "/" + 7;		
+		energyText.text = energy.ToString()+ "/" + EnergyController.MaxEnergy;		
         EventStatsUpdated.SafeInvoke();
     }
 

@@ -58,12 +58,12 @@ public class UIPvPview : IWUIWindowView
                 ToReadyForMatchmaking();
                 break;
             }
-            case NetworkSessionType.MATIMG:
+            case NetworkSessionType.MATCHMAKING:
             {
                 ToMatchmaking();
                 break;
             }
-            case NetworkSessionType.BETTLE_READY:
+            case NetworkSessionType.BATTLE_READY:
             {
                 ToBattleReady();
                 break;
