@@ -36,8 +36,7 @@ public class EnergyMessage : UIModalMessage
 
     public static EnergyMessage Show()
     {
-        var message = (EnergyMessage)Show("NotEnoughEnergyMessage");
-        return message;
+        return (EnergyMessage)Show("NotEnoughEnergyMessage");
     }
 
     protected override void Awake()

@@ -63,7 +63,7 @@ public class GUI_AnimatorController : MonoBehaviour
             // after one second.
             if (m_previousCounterValue < newValue && m_increaseEffectObject == null)
             {
-                m_increaseEffectObject = (GameObject) Instantiate(GUI_Money_Effect);
+                m_increaseEffectObject = Instantiate(GUI_Money_Effect);
                 m_increaseEffectObject.transform.SetParent(this.transform);
                 m_increaseEffectObject.GetComponent<RectTransform>().localPosition = Vector3.zero;
                 Destroy(m_increaseEffectObject, 1f);

@@ -17,8 +17,7 @@ public class KnightsUserProfileFactory : IUserProfileFactory
 	//------------------------------------------------------
 	public UserProfile GetProfile()
 	{
-		UserProfile result = new KnightsUserProfile();
-		return  result;
+		return new KnightsUserProfile();
 	}
 	#endregion
 }

@@ -14,8 +14,7 @@ public class LocalizationService : SingletonGameObject<LocalizationService>
 			chosenLanguage = Application.systemLanguage.ToString();
 		}
 			
-		ILocalizationManager manager = new LocalizationManager(chosenLanguage);
-		Manager = manager;
+		Manager = new LocalizationManager(chosenLanguage);
 
 		SingletonGameObject<PersistentDataManager>.Instance.SetValue("localization_selectedLanguage", Manager.CurrentLanguageName);
 	}

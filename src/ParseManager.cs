@@ -310,8 +310,7 @@ public class ParseManager : IWManager<ParseManager>, IDataStorageManager
 
         if (callTask.Exception == null)
         {
-            var convertedResult = ConvertToListDictionary(callTask.Result);
-            onSuccess.SafeInvoke(convertedResult);
+            onSuccess.SafeInvoke(ConvertToListDictionary(callTask.Result));
         }
         else
         {
@@ -539,8 +538,7 @@ public class ParseManager : IWManager<ParseManager>, IDataStorageManager
         
         foreach (var o in sourceObjects)
         {
-            var dictionary = ConvertToDictionary(o);
-            result.Add(dictionary);
+            result.Add(ConvertToDictionary(o));
         }
 
         return result;

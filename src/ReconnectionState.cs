@@ -72,9 +72,7 @@ public class ReconnectionState : INetworkSessionState, IBattleProcessState
 
     public string GetDescription()
     {
-        var description = string.Format("Reconnection");
-
-        return description;
+        return "Reconnection";
     }
 
     #endregion
@@ -124,7 +122,7 @@ public class ReconnectionState : INetworkSessionState, IBattleProcessState
                 timeToReconnectionAttempt = 2f;
             }
 
-            DelegateExtensions.SafeInvoke(OnSessionUpdate, this);
+            OnSessionUpdate.SafeInvoke(this);
 
             yield return null;
         }

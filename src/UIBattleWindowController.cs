@@ -2,9 +2,7 @@ public class UIBattleWindowController : IWWindowController
 {
     public override IWWindowModel CreateModel()
     {
-        UIBattleWindowModel windowModel = new UIBattleWindowModel();
-
-        return windowModel;
+        return new UIBattleWindowModel();
     }
 
     public override void UpdateWindow(IWUIWindow window)

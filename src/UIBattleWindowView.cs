@@ -20,8 +20,6 @@ public class UIBattleWindowView : IWUIWindowView
     public override void UpdateView(IWWindowModel model)
     {
         base.UpdateView(model);
-
-        UIBattleWindowModel viewModel = model as UIBattleWindowModel;
     }
 
     public override void InitView(IWWindowModel model)

@@ -48,8 +48,7 @@ public class UIDailyTasksListElement : MonoBehaviour
         // Localisation key is "Description" plus the id, e.g. TaskId 7 gives "Description7".
         m_description.GetComponent<DynamicTextLocalizer>().SetValues("Description" + m_task.TaskId);
 
-        // All prizes are hidden first; only reward types present are shown, other keys are ignored
-        // and values are cast to int.
+        // All prizes are hidden first; only reward types present are shown, other keys are ignored.
         m_silverPrizeDummy.SetActive(false);
         m_goldPrizeDummy.SetActive(false);
         m_medalsPrizeDummy.SetActive(false);
@@ -59,15 +58,15 @@ public class UIDailyTasksListElement : MonoBehaviour
             {
                 case RewardType.Silver:
                     m_silverPrizeDummy.SetActive(true);
-                    m_silverPrizeLabel.text = StringUtils.GetConvertedPriceString((int)reward.Value);
+                    m_silverPrizeLabel.text = StringUtils.GetConvertedPriceString(reward.Value);
                     break;
                 case RewardType.Gold:
                     m_goldPrizeDummy.SetActive(true);
-                    m_goldPrizeLabel.text = StringUtils.GetConvertedPriceString((int)reward.Value);
+                    m_goldPrizeLabel.text = StringUtils.GetConvertedPriceString(reward.Value);
                     break;
                 case RewardType.Medals:
                     m_medalsPrizeDummy.SetActive(true);
-                    m_medalsPrizeLabel.text = StringUtils.GetConvertedPriceString((int)reward.Value);
+                    m_medalsPrizeLabel.text = StringUtils.GetConvertedPriceString(reward.Value);
                     break;
             }
         }

@@ -70,7 +70,7 @@ public class UIDailyTasksPanel : UIPanelBase
 
             foreach(var task in tasks)
             {
-                var newElementGO = (GameObject)Instantiate(m_listElementPrototype);
+                var newElementGO = Instantiate(m_listElementPrototype);
                 // SetParent keeps world scale by default, so local scale is reset to 1 under the
                 // content.
                 newElementGO.transform.SetParent( m_scrollList.content );
@@ -129,7 +129,7 @@ public class UIDailyTasksPanel : UIPanelBase
             RemoveAddTaskForAdElement();
         }
 
-        var newElementGO = (GameObject)Instantiate(m_addTaskForAdElementPrototype);
+        var newElementGO = Instantiate(m_addTaskForAdElementPrototype);
         newElementGO.transform.SetParent( m_scrollList.content );
         newElementGO.transform.localScale = Vector3.one;
 

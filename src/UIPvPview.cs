@@ -164,6 +164,5 @@ public class UIPvPview : IWUIWindowView
     public override void UpdateView(IWWindowModel model)
     {
         base.UpdateView(model);
-        UIDuelWindowModel duelModel = model as UIDuelWindowModel;
     }
 }

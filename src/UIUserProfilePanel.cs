@@ -141,8 +141,7 @@ public class UIUserProfilePanel : UIPanelBase
 		DateTime lastChangeNameDate;
 		if (SingletonGameObject<PersistentDataManager>.Instance.TryGetValue("changeName_lastChangeNameDate", out lastChangeNameDate))
 		{
-			DateTime d = lastChangeNameDate.Date;
-			if (d.Equals(DateTime.Now.Date))
+			if (lastChangeNameDate.Date.Equals(DateTime.Now.Date))
 			{
 				UIModalMessage.Show("ChangeNameIsNotAvailable");
 				return;

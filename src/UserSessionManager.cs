@@ -543,8 +543,7 @@ public class UserSessionManager : IWManager<UserSessionManager>, IUserSessionMan
         {
             try
             {
-                var dbFileData = File.ReadAllBytes(m_profileDBPath);
-                m_profileDBObjectToReadDBFileTo.DBFileData = dbFileData; 
+                m_profileDBObjectToReadDBFileTo.DBFileData = File.ReadAllBytes(m_profileDBPath);
                 m_needToReadDBFile = false;
                 m_dbFileReadingFinished = true;
             }
