@@ -1,3 +1,3 @@
-// Imported by the first commit (using Extensions; using ImgConst;) though nothing in them is used.
+// Empty, so that the scripts' "using Extensions;" and "using ImgConst;" compile; nothing in them is used.
 namespace Extensions { internal static class ExtensionsNamespace { } }
 namespace ImgConst { internal static class ImgConstNamespace { } }

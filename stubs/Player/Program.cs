@@ -133,10 +133,10 @@ public static class Program
             if (type != null && type.Assembly == typeof(Program).Assembly) return new object[] { null };
             throw;
         }
-        return type != null && go.GetComponent(type) != null ? new object[] { go.GetComponent(type) }.Concat(go.components()) : go.components();
+        return type != null && go.GetComponent(type) != null ? new object[] { go.GetComponent(type) }.Concat(go.OwnComponents()) : go.OwnComponents();
     }
 
-    private static IEnumerable<object> components(this GameObject go)
+    private static IEnumerable<object> OwnComponents(this GameObject go)
     {
         return go.GetComponentsInChildren<Component>(true).Where(c => c.gameObject == go);
     }
@@ -357,7 +357,7 @@ public static class Program
     private static void Show(GameObject go, string indent)
     {
         var parts = new List<string>();
-        foreach (Component c in go.components())
+        foreach (Component c in go.OwnComponents())
         {
             if (c is Transform) continue;
             string part = c.GetType().Name;

@@ -5,7 +5,7 @@ using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The menu scene as the energy and shop jobs need it; Restart rebuilds it from the saved data.</summary>
+/// <summary>The menu scene as the energy and shop tests need it; Restart rebuilds it from the saved data.</summary>
 public abstract class EnergyShopTest : EngineTest
 {
     public override void Dispose()

@@ -92,14 +92,14 @@ public class FrameworkTests : EngineTest
         Environment.SetEnvironmentVariable("GAME_LANGUAGE", "Russian");
         var debugger = Add<LanguageDebugger>();
         Text label = debugger.transform.Find("UnlimitedLabel").GetComponent<Text>();
-        DynamicTextLocalizer task = debugger.GetComponentInChildren<DynamicTextLocalizer>(true);
+        DynamicTextLocalizer taskLabel = debugger.GetComponentInChildren<DynamicTextLocalizer>(true);
         Assert.Equal("Безлимит", label.text);
         Assert.True(debugger.transform.Find("Logo").Find("LogoRussian").gameObject.activeSelf);
 
-        task.SetValues("Description1");
+        taskLabel.SetValues("Description1");
         debugger.SwitchToEng();
         Assert.Equal("Unlimited", label.text);
-        Assert.Equal("Win 3 fights in the arena.", task.GetComponent<Text>().text);
+        Assert.Equal("Win 3 fights in the arena.", taskLabel.GetComponent<Text>().text);
         Assert.False(debugger.transform.Find("Logo").Find("LogoRussian").gameObject.activeSelf);
 
         string saved;
