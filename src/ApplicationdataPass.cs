@@ -7,7 +7,7 @@ public class ApplicationdataPass : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-	MonoBehaviour.print(GlobalDataKeeper.GetPersistentDataPath());
+	print(GlobalDataKeeper.GetPersistentDataPath());
 	}
 	
 	// Update is called once per frame

@@ -5,8 +5,6 @@ public class BodyBlood : MonoBehaviour {
 	public Color LowBloodColor;
 	public Color MaxBloodColor;
 
-	public BodyBlood(){}
-
 	public void SetBlood(float life)
 	{
 		var mat = GetComponent<Renderer> ().material;

@@ -23,7 +23,7 @@ public class GUI_LoadingDots : MonoBehaviour {
 			textComp.text += " ."; 
 			counter--;
 			yield return new WaitForSeconds(0.4f);
-		};
+		}
 		StartCoroutine(PrintDots());
 	}
 }

@@ -312,7 +312,7 @@ public class GUI_TutorialController : MonoBehaviour
     /// </summary>
     private void CheckComboButtons(AbilityButton first, AbilityButton second, AbilityButton third)
     {
-        if (isButtonComplete[0] == true && isButtonComplete[1] == true && isButtonComplete[2] == true)
+        if (isButtonComplete[0] && isButtonComplete[1] && isButtonComplete[2])
         {
             isButtonComplete = new bool[3];
             FingerRect.position = PressButtons[0].position;
@@ -467,13 +467,13 @@ public class GUI_TutorialController : MonoBehaviour
     /// Does nothing unless the player pressed the expected button; on a match the given buttons
     /// come back and the stage advances after disableTime.
     /// </summary>
-    private void CheckAbilityButton(AbilityButton pressedButton, AbilityButton referenceButton, float disableTime, string ComplimentText, params RectTransform[] enabledButtons )
+    private void CheckAbilityButton(AbilityButton pressedButton, AbilityButton referenceButton, float disableTime, string complimentText, params RectTransform[] enabledButtons )
     {
         if (pressedButton == referenceButton)
         {
             ExecuteAfterDelay(() => { EnabledButtons(true, enabledButtons); }, disableTime);
 
-            PrepareNextStage(disableTime, ComplimentText, disableTime);
+            PrepareNextStage(disableTime, complimentText, disableTime);
         }
     }
 

@@ -10,8 +10,6 @@ public class ScreenEffectsController : MonoBehaviour {
 	private Material material;
 	private float Timer = 0;
 
-	public ScreenEffectsController(){}
-
 	// Use this for initialization
 	void Start () {
 		

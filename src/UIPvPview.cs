@@ -150,13 +150,11 @@ public class UIPvPview : IWUIWindowView
             {
                 battleReadyButton.gameObject.SetActive(false);
                 waiingForPlayersReadyLabel.gameObject.SetActive(true);
-                return;
             }
             else
             {
                 battleReadyButton.gameObject.SetActive(true);
                 waiingForPlayersReadyLabel.gameObject.SetActive(false);
-                return;
             }
         }
     }

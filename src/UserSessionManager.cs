@@ -144,7 +144,6 @@ public class UserSessionManager : IWManager<UserSessionManager>, IUserSessionMan
             CurrentUserProfile.Deserialize(profileObject);
 
             onProfileLoaded?.Invoke(CurrentUserProfile, null);
-            return;
         });
     }
 
@@ -169,7 +168,6 @@ public class UserSessionManager : IWManager<UserSessionManager>, IUserSessionMan
             CurrentUserProfile.Deserialize(obj);
 
             onProfileLoaded?.Invoke(CurrentUserProfile, null);
-            return;
         });
     }
 
@@ -196,7 +194,6 @@ public class UserSessionManager : IWManager<UserSessionManager>, IUserSessionMan
         // Only the first call starts the coroutine; later calls just queue callbacks while it is
         // pending.
         StartCoroutine(SaveUserProgressWaitingCoroutine());
-        return;
     }
 
     private IEnumerator SaveUserProgressWaitingCoroutine()
